@@ -455,7 +455,7 @@ namespace FTPManager.FTPHandler
             // e.g. 3 MB sent of 12 MB total gives 25. lTotalSizes is 0 when all files are empty,
             // giving NaN.
             nTotalProgress = (int)(((double)lTotalTransmitted / (double)lTotalSizes) * 100);
-            oProgressInfo.sProgressMessage =  string.Format(StringsResourceFile.StringsResourceFile.IDS_UPLOADING_FILE + "...{0}", oProgressInfo.nFilePercentage);
+            oProgressInfo.sProgressMessage =  string.Format(global::StringsResourceFile.StringsResourceFile.IDS_UPLOADING_FILE + "...{0}", oProgressInfo.nFilePercentage);
 
             double _currentSpeed = 0;
 
