@@ -508,6 +508,8 @@ namespace FTPManager
                 vGenerateOutputXMLFile(4, null);
                 
             }
+            // Mono raises FormClosing again from Application.Exit; unhooked first so it runs once.
+            this.FormClosing -= this.frmUploadDialog_FormClosing;
             Application.Exit();
         }
     }
