@@ -284,8 +284,8 @@ namespace FTPManager.FTPHandler
 
         /// <summary>
         /// Runs on the worker thread. Every failure asks the user what to do, where 1 means skip
-        /// the item, 2 means abort everything and 3 means retry after 2 seconds. Any other answer
-        /// loops and tries again immediately.
+        /// the item and report it with -99, 2 means abort everything and 3 means retry after 2
+        /// seconds. Any other answer loops and tries again immediately.
         /// </summary>
         private void vDoWork(object sender, DoWorkEventArgs e)
         {
@@ -401,7 +401,7 @@ namespace FTPManager.FTPHandler
                         int nResponse = this.ErrorOccuredEvent(1, oIOException.Message, s);
                         if (nResponse == 1)
                         {
-
+                            ActionCompleteEvent(s, 0, 0, -99, oIOException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
@@ -430,7 +430,7 @@ namespace FTPManager.FTPHandler
                         int nResponse = this.ErrorOccuredEvent(1, oWebException.Message, s);
                         if (nResponse == 1)
                         {
-
+                            ActionCompleteEvent(s, 0, 0, -99, oWebException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
@@ -456,7 +456,7 @@ namespace FTPManager.FTPHandler
                         int nResponse = this.ErrorOccuredEvent(1, oSocketException.Message, s);
                         if (nResponse == 1)
                         {
-
+                            ActionCompleteEvent(s, 0, 0, -99, oSocketException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
@@ -481,7 +481,7 @@ namespace FTPManager.FTPHandler
                         int nResponse = this.ErrorOccuredEvent(1, oFTPException.Message, s);
                         if (nResponse == 1)
                         {
-
+                            ActionCompleteEvent(s, 0, 0, -99, oFTPException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }

@@ -294,8 +294,8 @@ namespace FTPManager.FTPHandler
                 oFileUploader.UploadCompleted +=new AmazonUploader.UploadCompletedDelegate(oFileUploader_UploadCompleted);
                 oFileUploader.UploadFailed += new AmazonUploader.UploadFailedDelegate(oFileUploader_UploadFailed);
 
-                // Reset for each file; only Skip sets it, and success and general errors leave
-                // through break.
+                // Reset for each file; only Skip sets it, after reporting the file with -99, and
+                // success and general errors leave through break.
                 isExit = false;
 
                 while (!isExit)
@@ -330,6 +330,7 @@ namespace FTPManager.FTPHandler
 
                         if (usrOption == (int)ErrorOption.Skip_File)
                         {
+                            ActionCompleteEvent(filename, 0, new Nullable<UInt64>(0), -99, ioExp.Message);
                             isExit = true;
                             continue;
                         }
@@ -360,6 +361,7 @@ namespace FTPManager.FTPHandler
 
                         if (usrOption == (int)ErrorOption.Skip_File)
                         {
+                            ActionCompleteEvent(filename, 0, new Nullable<UInt64>(0), -99, webExp.Message);
                             isExit = true;
                             continue;
                         }
@@ -386,6 +388,7 @@ namespace FTPManager.FTPHandler
 
                         if (usrOption == (int)ErrorOption.Skip_File)
                         {
+                            ActionCompleteEvent(filename, 0, new Nullable<UInt64>(0), -99, SocExp.Message);
                             isExit = true;
                             continue;
                         }
