@@ -26,7 +26,8 @@ namespace AmazonS3
             {
                 RegionEndpoint = RegionEndpoint.USEast1,
                 UseHttp = !useSSL,
-                ProgressUpdateInterval = AmazonUploader.ProgressStep
+                // S3Upload asks the user whether to retry a network fault, so the SDK doesn't.
+                MaxErrorRetry = 0
             });
             AmazonUploader.Run(() => client.GetBucketLocation(bucketName));
         }
@@ -39,7 +40,7 @@ namespace AmazonS3
 
     public class AmazonUploader
     {
-        internal const int ProgressStep = 8192;
+        private const int ProgressStep = 8192;
 
         public delegate void UploadProgressDelegate(string sourceFile, long transferred, long totalSize);
         public delegate void UploadCompletedDelegate(string sourceFile);
@@ -77,31 +78,25 @@ namespace AmazonS3
         /// </summary>
         public void Start()
         {
-            PutObjectRequest request = new PutObjectRequest
+            using (ProgressStream body = new ProgressStream(localFile, this))
             {
-                BucketName = bucketName,
-                Key = key,
-                FilePath = localFile,
-                StorageClass = IsRD ? S3StorageClass.ReducedRedundancy : S3StorageClass.Standard,
-                ServerSideEncryptionMethod = UseEncryption ? ServerSideEncryptionMethod.AES256 : ServerSideEncryptionMethod.None
-            };
-            long reported = 0;
-            request.StreamTransferProgress = (sender, e) =>
-            {
-                while (reported < e.TransferredBytes && (reported + ProgressStep <= e.TransferredBytes || e.TransferredBytes == e.TotalBytes))
+                PutObjectRequest request = new PutObjectRequest
                 {
-                    reported = Math.Min(reported + ProgressStep, e.TotalBytes);
-                    if (UploadProgress != null) UploadProgress(localFile, reported, e.TotalBytes);
+                    BucketName = bucketName,
+                    Key = key,
+                    InputStream = body,
+                    StorageClass = IsRD ? S3StorageClass.ReducedRedundancy : S3StorageClass.Standard,
+                    ServerSideEncryptionMethod = UseEncryption ? ServerSideEncryptionMethod.AES256 : ServerSideEncryptionMethod.None
+                };
+                try
+                {
+                    Run(() => client.PutObjectAsync(request, cancellation.Token).GetAwaiter().GetResult());
                 }
-            };
-            try
-            {
-                Run(() => client.PutObjectAsync(request, cancellation.Token).GetAwaiter().GetResult());
-            }
-            catch (AmazonServiceException ex)
-            {
-                if (UploadFailed != null) UploadFailed(localFile, ExceptionType.ServiceRefused, ex);
-                return;
+                catch (AmazonServiceException ex)
+                {
+                    if (UploadFailed != null) UploadFailed(localFile, ExceptionType.ServiceRefused, ex);
+                    return;
+                }
             }
             if (UploadCompleted != null) UploadCompleted(localFile);
         }
@@ -117,6 +112,34 @@ namespace AmazonS3
         public void Cancel()
         {
             cancellation.Cancel();
+        }
+
+        /// <summary>
+        /// The file as the SDK reads it to send it: raises UploadProgress each time another 8192
+        /// bytes, or the last of the file, have been read, so a slow handler slows the upload.
+        /// </summary>
+        private class ProgressStream : FileStream
+        {
+            private AmazonUploader uploader;
+            private long reported;
+
+            public ProgressStream(string path, AmazonUploader uploader) : base(path, FileMode.Open, FileAccess.Read, FileShare.Read)
+            {
+                this.uploader = uploader;
+            }
+
+            public override int Read(byte[] array, int offset, int count)
+            {
+                int read = base.Read(array, offset, count);
+                if (Position < reported)
+                    reported = 0;
+                while (reported < Position && (reported + ProgressStep <= Position || Position == Length))
+                {
+                    reported = Math.Min(reported + ProgressStep, Length);
+                    if (uploader.UploadProgress != null) uploader.UploadProgress(uploader.localFile, reported, Length);
+                }
+                return read;
+            }
         }
 
         /// <summary>

@@ -97,8 +97,8 @@ namespace FTPS.Client
 
         /// <summary>
         /// Turns FluentFTP's exceptions into the ones FTPManager catches: a server reply into
-        /// FTPCommandException, a wrapped local or network fault into itself, the rest into
-        /// FTPException.
+        /// FTPCommandException, a wrapped local or network fault into itself, a server that can't
+        /// be reached (FluentFTP's TimeoutException) into IOException, the rest into FTPException.
         /// </summary>
         private static void Run(Action action)
         {
@@ -122,6 +122,8 @@ namespace FTPS.Client
                 return new FTPCommandException(commandException.Message, Convert.ToInt32(commandException.CompletionCode));
             if (ex is FtpException)
                 return ex.InnerException != null ? Translate(ex.InnerException) : new FTPException(ex.Message);
+            if (ex is TimeoutException)
+                return new IOException(ex.Message, ex);
             return ex;
         }
     }
