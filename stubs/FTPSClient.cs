@@ -89,10 +89,13 @@ namespace FTPS.Client
                 Run(() => client.Disconnect());
         }
 
+        /// <summary>Drops the connection without a QUIT, which a broken one would not answer.</summary>
         public void Dispose()
         {
-            if (client != null)
-                client.Dispose();
+            if (client == null)
+                return;
+            client.Config.DisconnectWithQuit = false;
+            client.Dispose();
         }
 
         /// <summary>
