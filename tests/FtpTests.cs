@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using FTPManager.FTPHandler;
+using Xunit;
+
+namespace FTPManager.Tests
+{
+    public class FtpTests
+    {
+        private static string Remote(string dir, string path)
+        {
+            return Path.Combine(Here.Env("FTP_ROOT"), dir, path);
+        }
+
+        private static string[] Login(params string[] action)
+        {
+            List<string> switches = new List<string>(action);
+            switches.AddRange(new[] { "-u", Here.FtpUser, "-p", Here.FtpPassword });
+            return switches.ToArray();
+        }
+
+        #region Jobs
+
+        [Fact]
+        public void UploadPutsEveryFileAtDirAndRemotePath()
+        {
+            string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
+            string a = Here.NewFile(folder, "a.bin", 70000), b = Here.NewFile(folder, "sub/b.txt", 900), c = Here.NewFile(folder, "c.dat", 20000);
+            string settings = Here.FtpSettings(folder, "<passive>false</passive><dir>" + dir + "</dir>" + Here.Item(a, "a.bin") +
+                Here.Item(b, @"x\y\b.txt") + Here.Item(c, @"x\c.dat") + Here.Item(Path.Combine(folder, "sub"), "sub", "folder"));
+
+            Assert.Equal(0, Here.RunToEnd(settings, Login("-tu")));
+
+            Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Remote(dir, "a.bin")));
+            Assert.Equal(File.ReadAllBytes(b), File.ReadAllBytes(Remote(dir, "x/y/b.txt")));
+            Assert.Equal(File.ReadAllBytes(c), File.ReadAllBytes(Remote(dir, "x/c.dat")));
+        }
+
+        [Fact]
+        public void UploadWithASpeedLimitIsSlowedButCompletes()
+        {
+            string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
+            string a = Here.NewFile(folder, "a.bin", 60000);
+            string settings = Here.FtpSettings(folder, "<passive>true</passive><speedlimit>10</speedlimit><dir>" + dir + "</dir>" + Here.Item(a, "a.bin"));
+
+            Stopwatch watch = Stopwatch.StartNew();
+            Assert.Equal(0, Here.RunToEnd(settings, Login("-tu")));
+
+            Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Remote(dir, "a.bin")));
+            Assert.True(watch.Elapsed > TimeSpan.FromSeconds(6), "not slowed: " + watch.Elapsed);
+        }
+
+        [Fact]
+        public void CheckWithTheRightPasswordStaysOpenWithoutAResult()
+        {
+            string folder = Here.NewFolder();
+            Here.AssertStaysOpen(Here.FtpSettings(folder, "<passive>true</passive><dir></dir>"), Login("-check"));
+        }
+
+        [Fact]
+        public void CheckWithAWrongPasswordWritesConnectionFailure()
+        {
+            string settings = Here.FtpSettings(Here.NewFolder(), "<passive>true</passive><dir></dir>");
+            using (Process process = Here.Start(settings, "-check", "-u", Here.FtpUser, "-p", "wrong" + Here.FtpPassword))
+            {
+                for (int i = 0; i < 100 && Here.Result(settings) == -1; i++)
+                    System.Threading.Thread.Sleep(200);
+                process.Kill();
+            }
+            Assert.Equal(3, Here.Result(settings));
+        }
+
+        [Theory]
+        [InlineData("-check")]
+        [InlineData("-tu")]
+        public void SettingsWithoutServerWriteSettingsErrorAndEnd(string action)
+        {
+            string folder = Here.NewFolder();
+            string settings = Here.Settings(folder, "<port>21</port><dir></dir><passive>true</passive><preconfig>false</preconfig><connectiontimeout>30</connectiontimeout>");
+
+            Assert.Equal(2, Here.RunToEnd(settings, Login(action)));
+        }
+
+        #endregion
+
+        #region Settings
+
+        [Fact]
+        public void ParseCountsItemsAndJoinsDirWithTheRemotePath()
+        {
+            string folder = Here.NewFolder();
+            string a = Here.NewFile(folder, "a.bin", 10);
+            string items = Here.Item(a, @"x\y\a.bin") + Here.Item(folder, "all", "folder");
+
+            FTPUpload upload = new FTPUpload();
+            Assert.Equal(2, new UploadRun(upload).Parse(Here.FtpSettings(folder, "<passive>true</passive><dir>backup</dir>" + items), "u", "p"));
+            Assert.Equal("backup/x/y/a.bin", Here.Field<Dictionary<string, string>>(upload, "DicFilesTobeUploaded")[a]);
+
+            upload = new FTPUpload();
+            new UploadRun(upload).Parse(Here.FtpSettings(folder, "<passive>true</passive><dir></dir>" + items), "u", "p");
+            Assert.Equal("x/y/a.bin", Here.Field<Dictionary<string, string>>(upload, "DicFilesTobeUploaded")[a]);
+        }
+
+        [Fact]
+        public void ParseFailsWithoutARequiredElement()
+        {
+            string folder = Here.NewFolder();
+            string settings = Here.Settings(folder, "<server>127.0.0.1</server><dir></dir><passive>true</passive><preconfig>false</preconfig><connectiontimeout>30</connectiontimeout>");
+
+            Assert.Equal(-99, new UploadRun(new FTPUpload()).Parse(settings, "u", "p"));
+        }
+
+        [Theory]
+        [InlineData("4", 10240)]
+        [InlineData("50", 51200)]
+        [InlineData("0", 0)]
+        public void SpeedLimitIsInKilobytesWithAFloorOfTen(string limit, int bytesPerSecond)
+        {
+            string folder = Here.NewFolder();
+            FTPUpload upload = new FTPUpload();
+            new UploadRun(upload).Parse(Here.FtpSettings(folder, "<passive>true</passive><dir></dir><speedlimit>" + limit + "</speedlimit>"), "u", "p");
+
+            Assert.Equal(bytesPerSecond, Here.Field<int>(upload, "nThrootleSpeed"));
+        }
+
+        #endregion
+
+        #region Errors
+
+        [Fact]
+        public void SkipReportsTheFailedItemAndUploadsTheRest()
+        {
+            string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
+            string missing = Path.Combine(folder, "missing.bin"), a = Here.NewFile(folder, "a.bin", 5000);
+            string settings = Here.FtpSettings(folder, "<passive>true</passive><dir>" + dir + "</dir>" + Here.Item(missing, "missing.bin") + Here.Item(a, "a.bin"));
+            UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => 1 };
+
+            run.Parse(settings, Here.FtpUser, Here.FtpPassword);
+            run.Connect(Here.FtpUser, Here.FtpPassword);
+            run.Work();
+
+            Assert.Equal(-99, run.Completed[missing]);
+            Assert.Equal(0, run.Completed[a]);
+            Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Remote(dir, "a.bin")));
+        }
+
+        [Fact]
+        public void AbortEndsTheRunWithTheAbortReport()
+        {
+            string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
+            string missing = Path.Combine(folder, "missing.bin"), a = Here.NewFile(folder, "a.bin", 5000);
+            string settings = Here.FtpSettings(folder, "<passive>true</passive><dir>" + dir + "</dir>" + Here.Item(missing, "missing.bin") + Here.Item(a, "a.bin"));
+            UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => 2 };
+
+            run.Parse(settings, Here.FtpUser, Here.FtpPassword);
+            run.Connect(Here.FtpUser, Here.FtpPassword);
+            run.Work();
+
+            Assert.Equal(new[] { 1, 2 }, run.ErrorCodes);
+            Assert.Empty(run.Completed);
+            Assert.False(File.Exists(Remote(dir, "a.bin")));
+        }
+
+        [Fact]
+        public void RetryResumesTheFileAfterTheServerComesBack()
+        {
+            string folder = Here.NewFolder();
+            string a = Here.NewFile(folder, "a.bin", 100000);
+            using (OwnServer server = new OwnServer("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p {port} -w -d " + folder + " -u u -P p"))
+            {
+                string settings = Here.FtpSettings(folder, "<passive>true</passive><speedlimit>20</speedlimit><dir>up</dir>" + Here.Item(a, "a.bin"), server.Port);
+                bool stopped = false;
+                UploadRun run = new UploadRun(new FTPUpload());
+                run.Progress = percentage => { if (percentage > 0 && !stopped) { stopped = true; server.Stop(); } };
+                run.Answer = file => { server.Start(); return 3; };
+
+                run.Parse(settings, "u", "p");
+                run.Connect("u", "p");
+                Directory.CreateDirectory(Path.Combine(folder, "up"));
+                run.Work();
+
+                Assert.Equal(new[] { 1 }, run.ErrorCodes);
+                Assert.Equal(0, run.Completed[a]);
+                Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Path.Combine(folder, "up", "a.bin")));
+            }
+        }
+
+        #endregion
+    }
+}
