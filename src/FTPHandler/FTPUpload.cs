@@ -170,8 +170,8 @@ namespace FTPManager.FTPHandler
                 Program.ologger.LogToFile("FTPUpload --- nParseSetings bPreConfig ::: " + bPreConfig, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
                 String sTimeOut= oConfigDoc.GetElementsByTagName("connectiontimeout").Item(0).InnerText;
-                // A timeout that is not a number, or is below 30000, becomes 30000. The value is
-                // multiplied by 1000 further down, so 30000 ends up as 30,000,000 on the client.
+                // A timeout that is not a number, or is below 30000, becomes 30000 (milliseconds,
+                // as the client takes it).
                 if (!Int32.TryParse(sTimeOut, out nConnectionTimeOut))
                 {
                     nConnectionTimeOut=30000;
@@ -260,7 +260,7 @@ namespace FTPManager.FTPHandler
             // client created in the constructor, and none of these is carried over to a client
             // rebuilt after an error.
             oFTPClient.dataConnectionMode = bPassive ? EDataConnectionMode.Passive : EDataConnectionMode.Active;
-            oFTPClient.timeout = nConnectionTimeOut * 1000;
+            oFTPClient.timeout = nConnectionTimeOut;
             sHostName = this.sHostName;
             return DicFilesTobeUploaded.Count;
         }
