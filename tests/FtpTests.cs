@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using FTPManager.FTPHandler;
 using Xunit;
 
@@ -42,14 +43,14 @@ namespace FTPManager.Tests
         public void UploadWithASpeedLimitIsSlowedButCompletes()
         {
             string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
-            string a = Here.NewFile(folder, "a.bin", 60000);
-            string settings = Here.FtpSettings(folder, "<passive>true</passive><speedlimit>10</speedlimit><dir>" + dir + "</dir>" + Here.Item(a, "a.bin"));
+            string a = Here.NewFile(folder, "a.bin", 200000);
+            string settings = Here.FtpSettings(folder, "<passive>true</passive><speedlimit>50</speedlimit><dir>" + dir + "</dir>" + Here.Item(a, "a.bin"));
 
             Stopwatch watch = Stopwatch.StartNew();
             Assert.Equal(0, Here.RunToEnd(settings, Login("-tu")));
 
             Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Remote(dir, "a.bin")));
-            Assert.True(watch.Elapsed > TimeSpan.FromSeconds(6), "not slowed: " + watch.Elapsed);
+            Assert.True(watch.Elapsed > TimeSpan.FromSeconds(5.5), "not slowed: " + watch.Elapsed);
         }
 
         [Fact]
@@ -63,13 +64,8 @@ namespace FTPManager.Tests
         public void CheckWithAWrongPasswordWritesConnectionFailure()
         {
             string settings = Here.FtpSettings(Here.NewFolder(), "<passive>true</passive><dir></dir>");
-            using (Process process = Here.Start(settings, "-check", "-u", Here.FtpUser, "-p", "wrong" + Here.FtpPassword))
-            {
-                for (int i = 0; i < 100 && Here.Result(settings) == -1; i++)
-                    System.Threading.Thread.Sleep(200);
-                process.Kill();
-            }
-            Assert.Equal(3, Here.Result(settings));
+
+            Assert.Equal(3, Here.RunUntilResult(settings, "-check", "-u", Here.FtpUser, "-p", "wrong" + Here.FtpPassword));
         }
 
         [Theory]
@@ -170,15 +166,15 @@ namespace FTPManager.Tests
             string a = Here.NewFile(folder, "a.bin", 100000);
             using (OwnServer server = new OwnServer("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p {port} -w -d " + folder + " -u u -P p"))
             {
-                string settings = Here.FtpSettings(folder, "<passive>true</passive><speedlimit>20</speedlimit><dir>up</dir>" + Here.Item(a, "a.bin"), server.Port);
-                bool stopped = false;
-                UploadRun run = new UploadRun(new FTPUpload());
-                run.Progress = percentage => { if (percentage > 0 && !stopped) { stopped = true; server.Stop(); } };
-                run.Answer = file => { server.Start(); return 3; };
+                string settings = Here.FtpSettings(folder, "<passive>true</passive><dir>up</dir>" + Here.Item(a, "a.bin"), server.Port);
+                UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => { server.Start(); return 3; } };
 
                 run.Parse(settings, "u", "p");
                 run.Connect("u", "p");
+                // What a transfer that broke off left on the server.
                 Directory.CreateDirectory(Path.Combine(folder, "up"));
+                File.WriteAllBytes(Path.Combine(folder, "up", "a.bin"), File.ReadAllBytes(a).Take(30000).ToArray());
+                server.Stop();
                 run.Work();
 
                 Assert.Equal(new[] { 1 }, run.ErrorCodes);

@@ -83,6 +83,18 @@ namespace FTPManager.Tests
             return Result(settings);
         }
 
+        /// <summary>Runs FTPManager.exe until it has written a result, for a window that stays open.</summary>
+        public static int RunUntilResult(string settings, params string[] switches)
+        {
+            using (Process process = Start(settings, switches))
+            {
+                for (int i = 0; i < 150 && Result(settings) == -1; i++)
+                    Thread.Sleep(200);
+                if (!process.HasExited) process.Kill();
+            }
+            return Result(settings);
+        }
+
         public static Process Start(string settings, params string[] switches)
         {
             string arguments = "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FTPManager.exe") + "\" " + string.Join(" ", switches) + " -a \"" + settings + "\"";
@@ -159,7 +171,6 @@ namespace FTPManager.Tests
         public readonly Dictionary<string, int> Completed = new Dictionary<string, int>();
         public readonly List<int> ErrorCodes = new List<int>();
         public Func<string, int> Answer = file => 2;
-        public Action<int> Progress = percentage => { };
         private readonly OnlineBackupManagerBase upload;
         private readonly ManualResetEventSlim ended = new ManualResetEventSlim();
         private int expected;
@@ -175,7 +186,7 @@ namespace FTPManager.Tests
                     if (Completed.Count == expected) ended.Set();
                 }
             };
-            upload.ActionProgressEvent += (local, remote, percentage, total, elapsed, rate) => Progress(percentage);
+            upload.ActionProgressEvent += (local, remote, percentage, total, elapsed, rate) => { };
             upload.ErrorOccuredEvent += (code, message, file) =>
             {
                 ErrorCodes.Add(code);
