@@ -506,7 +506,9 @@ namespace FTPManager
             if (!bFormClosedbyCode)
             {
                 vGenerateOutputXMLFile(4, null);
-                
+                // Ends at once as Cancel does: on the way out Mono aborts the transfer thread, whose
+                // error path would replace this result.
+                Environment.Exit(0);
             }
             // Mono raises FormClosing again from Application.Exit; unhooked first so it runs once.
             this.FormClosing -= this.frmUploadDialog_FormClosing;
