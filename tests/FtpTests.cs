@@ -17,9 +17,7 @@ namespace FTPManager.Tests
 
         private static string[] Login(params string[] action)
         {
-            List<string> switches = new List<string>(action);
-            switches.AddRange(new[] { "-u", Here.FtpUser, "-p", Here.FtpPassword });
-            return switches.ToArray();
+            return Here.Switches(Here.FtpUser, Here.FtpPassword, action);
         }
 
         #region Jobs
@@ -125,17 +123,27 @@ namespace FTPManager.Tests
 
         #region Errors
 
-        [Fact]
-        public void SkipReportsTheFailedItemAndUploadsTheRest()
+        /// <summary>Uploads a listed file that does not exist, then a.bin, with the test's answer to the error.</summary>
+        private static UploadRun RunWithAMissingFile(int answer, out string missing, out string a, out string dir)
         {
-            string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
-            string missing = Path.Combine(folder, "missing.bin"), a = Here.NewFile(folder, "a.bin", 5000);
+            string folder = Here.NewFolder();
+            dir = Path.GetFileName(folder);
+            missing = Path.Combine(folder, "missing.bin");
+            a = Here.NewFile(folder, "a.bin", 5000);
             string settings = Here.FtpSettings(folder, "<passive>true</passive><dir>" + dir + "</dir>" + Here.Item(missing, "missing.bin") + Here.Item(a, "a.bin"));
-            UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => 1 };
+            UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => answer };
 
             run.Parse(settings, Here.FtpUser, Here.FtpPassword);
             run.Connect(Here.FtpUser, Here.FtpPassword);
             run.Work();
+            return run;
+        }
+
+        [Fact]
+        public void SkipReportsTheFailedItemAndUploadsTheRest()
+        {
+            string missing, a, dir;
+            UploadRun run = RunWithAMissingFile(1, out missing, out a, out dir);
 
             Assert.Equal(-99, run.Completed[missing]);
             Assert.Equal(0, run.Completed[a]);
@@ -145,14 +153,8 @@ namespace FTPManager.Tests
         [Fact]
         public void AbortEndsTheRunWithTheAbortReport()
         {
-            string folder = Here.NewFolder(), dir = Path.GetFileName(folder);
-            string missing = Path.Combine(folder, "missing.bin"), a = Here.NewFile(folder, "a.bin", 5000);
-            string settings = Here.FtpSettings(folder, "<passive>true</passive><dir>" + dir + "</dir>" + Here.Item(missing, "missing.bin") + Here.Item(a, "a.bin"));
-            UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => 2 };
-
-            run.Parse(settings, Here.FtpUser, Here.FtpPassword);
-            run.Connect(Here.FtpUser, Here.FtpPassword);
-            run.Work();
+            string missing, a, dir;
+            UploadRun run = RunWithAMissingFile(2, out missing, out a, out dir);
 
             Assert.Equal(new[] { 1, 2 }, run.ErrorCodes);
             Assert.Empty(run.Completed);

@@ -75,6 +75,12 @@ namespace FTPManager.Tests
             return path;
         }
 
+        /// <summary>The action's switches followed by -u and -p.</summary>
+        public static string[] Switches(string user, string password, params string[] action)
+        {
+            return action.Concat(new[] { "-u", user, "-p", password }).ToArray();
+        }
+
         /// <summary>Runs FTPManager.exe as the backup program does and waits for it to end by itself.</summary>
         public static int RunToEnd(string settings, params string[] switches)
         {

@@ -11,13 +11,11 @@ namespace FTPManager.Tests
     {
         private static string Bucket { get { return Here.Env("S3_BUCKET"); } }
 
-        private static readonly string[] Keys = { "-u", "ACCESSKEY", "-p", "SECRETKEY" };
+        private const string AccessKey = "ACCESSKEY", SecretKey = "SECRETKEY";
 
         private static string[] Login(params string[] action)
         {
-            List<string> switches = new List<string>(action);
-            switches.AddRange(Keys);
-            return switches.ToArray();
+            return Here.Switches(AccessKey, SecretKey, action);
         }
 
         #region Jobs
@@ -113,18 +111,28 @@ namespace FTPManager.Tests
 
         #region Errors
 
+        /// <summary>Uploads a file that is gone after the settings are read, then a.bin, with the test's answer to the error.</summary>
+        private static UploadRun RunWithAFileGone(int answer, out string gone, out string a, out string prefix)
+        {
+            string folder = Here.NewFolder();
+            prefix = Path.GetFileName(folder);
+            gone = Here.NewFile(folder, "gone.bin", 100);
+            a = Here.NewFile(folder, "a.bin", 5000);
+            string settings = Here.Settings(folder, "<BucketName>" + Bucket + "</BucketName><InitialDirectory>" + prefix + "</InitialDirectory>" + Here.Item(gone, "gone.bin") + Here.Item(a, "a.bin"));
+            UploadRun run = new UploadRun(new S3Upload()) { Answer = file => answer };
+
+            run.Parse(settings, AccessKey, SecretKey);
+            File.Delete(gone);
+            run.Connect(AccessKey, SecretKey);
+            run.Work();
+            return run;
+        }
+
         [Fact]
         public void SkipReportsTheFailedItemAndStoresTheRest()
         {
-            string folder = Here.NewFolder(), prefix = Path.GetFileName(folder);
-            string gone = Here.NewFile(folder, "gone.bin", 100), a = Here.NewFile(folder, "a.bin", 5000);
-            string settings = Here.Settings(folder, "<BucketName>" + Bucket + "</BucketName><InitialDirectory>" + prefix + "</InitialDirectory>" + Here.Item(gone, "gone.bin") + Here.Item(a, "a.bin"));
-            UploadRun run = new UploadRun(new S3Upload()) { Answer = file => 1 };
-
-            run.Parse(settings, Keys[1], Keys[3]);
-            File.Delete(gone);
-            run.Connect(Keys[1], Keys[3]);
-            run.Work();
+            string gone, a, prefix;
+            UploadRun run = RunWithAFileGone(1, out gone, out a, out prefix);
 
             Assert.Equal(-99, run.Completed[gone]);
             Assert.Equal(0, run.Completed[a]);
@@ -134,15 +142,8 @@ namespace FTPManager.Tests
         [Fact]
         public void AbortEndsTheRunWithTheAbortReport()
         {
-            string folder = Here.NewFolder(), prefix = Path.GetFileName(folder);
-            string gone = Here.NewFile(folder, "gone.bin", 100), a = Here.NewFile(folder, "a.bin", 5000);
-            string settings = Here.Settings(folder, "<BucketName>" + Bucket + "</BucketName><InitialDirectory>" + prefix + "</InitialDirectory>" + Here.Item(gone, "gone.bin") + Here.Item(a, "a.bin"));
-            UploadRun run = new UploadRun(new S3Upload()) { Answer = file => 2 };
-
-            run.Parse(settings, Keys[1], Keys[3]);
-            File.Delete(gone);
-            run.Connect(Keys[1], Keys[3]);
-            run.Work();
+            string gone, a, prefix;
+            UploadRun run = RunWithAFileGone(2, out gone, out a, out prefix);
 
             Assert.Equal(new[] { 1, 2 }, run.ErrorCodes);
             Assert.Empty(run.Completed);
@@ -164,8 +165,8 @@ namespace FTPManager.Tests
                     string settings = Here.Settings(folder, "<BucketName>own</BucketName>" + Here.Item(a, "a.bin"));
                     UploadRun run = new UploadRun(new S3Upload()) { Answer = file => { server.Start(); Here.S3().PutBucket("own"); return 3; } };
 
-                    run.Parse(settings, Keys[1], Keys[3]);
-                    run.Connect(Keys[1], Keys[3]);
+                    run.Parse(settings, AccessKey, SecretKey);
+                    run.Connect(AccessKey, SecretKey);
                     server.Stop();
                     run.Work();
 
