@@ -143,14 +143,20 @@ namespace AmazonS3
         }
 
         /// <summary>
-        /// Throws a network or local file fault that the SDK wrapped as itself; a server's error
-        /// reply stays an AmazonServiceException with the server's message.
+        /// Throws a network or local file fault that the SDK wrapped as itself, and a connection
+        /// dropped while the body is sent as an IOException; a server's error reply stays an
+        /// AmazonServiceException with the server's message.
         /// </summary>
         internal static void Run(Action action)
         {
             try
             {
                 action();
+            }
+            catch (ObjectDisposedException ex) when (ex.ObjectName == typeof(NetworkStream).FullName)
+            {
+                // Mono disposes the connection's stream when the server drops it.
+                throw new IOException(ex.Message, ex);
             }
             catch (Exception ex)
             {
