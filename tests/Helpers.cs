@@ -177,6 +177,8 @@ namespace FTPManager.Tests
         public readonly Dictionary<string, int> Completed = new Dictionary<string, int>();
         public readonly List<int> ErrorCodes = new List<int>();
         public Func<string, int> Answer = file => 2;
+        /// <summary>Called with the file's percentage each time its progress is reported.</summary>
+        public Action<int> Progress = percentage => { };
         private readonly OnlineBackupManagerBase upload;
         private readonly ManualResetEventSlim ended = new ManualResetEventSlim();
         private int expected;
@@ -192,7 +194,7 @@ namespace FTPManager.Tests
                     if (Completed.Count == expected) ended.Set();
                 }
             };
-            upload.ActionProgressEvent += (local, remote, percentage, total, elapsed, rate) => { };
+            upload.ActionProgressEvent += (local, remote, percentage, total, elapsed, rate) => Progress(percentage);
             upload.ErrorOccuredEvent += (code, message, file) =>
             {
                 ErrorCodes.Add(code);

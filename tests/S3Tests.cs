@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Amazon.S3.Model;
 using FTPManager.FTPHandler;
 using Xunit;
@@ -154,7 +155,7 @@ namespace FTPManager.Tests
         public void RetryStoresTheFileWholeAfterTheServerComesBack()
         {
             string folder = Here.NewFolder();
-            string a = Here.NewFile(folder, "a.bin", 100000);
+            string a = Here.NewFile(folder, "a.bin", 400000);
             string endpoint = Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3");
             using (OwnServer server = new OwnServer("python3", "-m moto.server -H 127.0.0.1 -p {port}"))
             {
@@ -162,12 +163,14 @@ namespace FTPManager.Tests
                 try
                 {
                     Here.S3().PutBucket("own");
-                    string settings = Here.Settings(folder, "<BucketName>own</BucketName>" + Here.Item(a, "a.bin"));
+                    // The speed limit keeps the file on the way while the server stops.
+                    string settings = Here.Settings(folder, "<BucketName>own</BucketName><speedlimit>100</speedlimit>" + Here.Item(a, "a.bin"));
+                    int stopped = 0;
                     UploadRun run = new UploadRun(new S3Upload()) { Answer = file => { server.Start(); Here.S3().PutBucket("own"); return 3; } };
+                    run.Progress = percentage => { if (percentage > 0 && Interlocked.Exchange(ref stopped, 1) == 0) server.Stop(); };
 
                     run.Parse(settings, AccessKey, SecretKey);
                     run.Connect(AccessKey, SecretKey);
-                    server.Stop();
                     run.Work();
 
                     Assert.Equal(new[] { 1 }, run.ErrorCodes);
