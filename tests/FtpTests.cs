@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using FTPManager.FTPHandler;
+using FTPS.Client;
 using Xunit;
 
 namespace FTPManager.Tests
@@ -124,14 +125,14 @@ namespace FTPManager.Tests
         #region Errors
 
         /// <summary>Uploads a listed file that does not exist, then a.bin, with the test's answer to the error.</summary>
-        private static UploadRun RunWithAMissingFile(int answer, out string missing, out string a, out string dir)
+        private static UploadRun RunWithAMissingFile(Func<string, int> answer, out string missing, out string a, out string dir)
         {
             string folder = Here.NewFolder();
             dir = Path.GetFileName(folder);
             missing = Path.Combine(folder, "missing.bin");
             a = Here.NewFile(folder, "a.bin", 5000);
-            string settings = Here.FtpSettings(folder, "<passive>true</passive><dir>" + dir + "</dir>" + Here.Item(missing, "missing.bin") + Here.Item(a, "a.bin"));
-            UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => answer };
+            string settings = Here.FtpSettings(folder, "<passive>false</passive><dir>" + dir + "</dir>" + Here.Item(missing, "missing.bin") + Here.Item(a, "a.bin"));
+            UploadRun run = new UploadRun(new FTPUpload()) { Answer = answer };
 
             run.Parse(settings, Here.FtpUser, Here.FtpPassword);
             run.Connect(Here.FtpUser, Here.FtpPassword);
@@ -143,7 +144,7 @@ namespace FTPManager.Tests
         public void SkipReportsTheFailedItemAndUploadsTheRest()
         {
             string missing, a, dir;
-            UploadRun run = RunWithAMissingFile(1, out missing, out a, out dir);
+            UploadRun run = RunWithAMissingFile(file => 1, out missing, out a, out dir);
 
             Assert.Equal(-99, run.Completed[missing]);
             Assert.Equal(0, run.Completed[a]);
@@ -151,10 +152,51 @@ namespace FTPManager.Tests
         }
 
         [Fact]
+        public void SkipAfterARetrySendsTheNextFileWholeOnAClientWithTheSettings()
+        {
+            int answers = 0;
+            string missing, a, dir;
+            // The retry finds an older a.bin on the server, which the next file must replace.
+            UploadRun run = RunWithAMissingFile(file =>
+            {
+                if (++answers > 1) return 1;
+                string older = Remote(Path.GetFileName(Path.GetDirectoryName(file)), "a.bin");
+                Directory.CreateDirectory(Path.GetDirectoryName(older));
+                File.WriteAllBytes(older, new byte[3000]);
+                return 3;
+            }, out missing, out a, out dir);
+
+            Assert.Equal(-99, run.Completed[missing]);
+            Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Remote(dir, "a.bin")));
+            FTPSClient client = Here.Field<FTPSClient>(Here.Field<FTPUpload>(run, "upload"), "oFTPClient");
+            Assert.Equal(EDataConnectionMode.Active, client.dataConnectionMode);
+            Assert.Equal(30000, client.timeout);
+        }
+
+        [Fact]
+        public void AReplyOtherThan550AsksTheUser()
+        {
+            string folder = Here.NewFolder();
+            string a = Here.NewFile(folder, "a.bin", 5000);
+            // A server that stores ASCII names only refuses the name with 501.
+            using (OwnServer server = new OwnServer("/usr/bin/env", "LC_ALL=C PYTHONUTF8=0 PYTHONCOERCECLOCALE=0 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p {port} -w -d " + folder + " -u u -P p"))
+            {
+                UploadRun run = new UploadRun(new FTPUpload()) { Answer = file => 1 };
+
+                run.Parse(Here.FtpSettings(folder, "<passive>true</passive><dir></dir>" + Here.Item(a, "\u00fc.bin"), server.Port), "u", "p");
+                run.Connect("u", "p");
+                run.Work();
+
+                Assert.Equal(new[] { 1 }, run.ErrorCodes);
+                Assert.Equal(-99, run.Completed[a]);
+            }
+        }
+
+        [Fact]
         public void AbortEndsTheRunWithTheAbortReport()
         {
             string missing, a, dir;
-            UploadRun run = RunWithAMissingFile(2, out missing, out a, out dir);
+            UploadRun run = RunWithAMissingFile(file => 2, out missing, out a, out dir);
 
             Assert.Equal(new[] { 1, 2 }, run.ErrorCodes);
             Assert.Empty(run.Completed);

@@ -257,8 +257,7 @@ namespace FTPManager.FTPHandler
             }
 
             // Applied only when parsing succeeds. The connection mode and timeout are set on the
-            // client created in the constructor, and none of these is carried over to a client
-            // rebuilt after an error.
+            // client created in the constructor, and again on a client rebuilt after an error.
             oFTPClient.dataConnectionMode = bPassive ? EDataConnectionMode.Passive : EDataConnectionMode.Active;
             oFTPClient.timeout = nConnectionTimeOut;
             sHostName = this.sHostName;
@@ -300,6 +299,7 @@ namespace FTPManager.FTPHandler
                 ActionProgressEvent(s, DicFilesTobeUploaded[s], 0, nTotalProgress, "0", "0");
 
                 bFileUploaded = false;
+                bRetryUpload = false;
                 while (!bFileUploaded)
                 {
                     try
@@ -309,6 +309,8 @@ namespace FTPManager.FTPHandler
                         if (bNeedReconnection)
                         {
                             oFTPClient = new FTPSClient();
+                            oFTPClient.dataConnectionMode = bPassive ? EDataConnectionMode.Passive : EDataConnectionMode.Active;
+                            oFTPClient.timeout = nConnectionTimeOut;
 
                             ESSLSupportMode enumProtocol = ESSLSupportMode.None;
                             if (nProtocolType == 1)
@@ -353,8 +355,8 @@ namespace FTPManager.FTPHandler
                                 // Reply 550 is treated as a missing remote folder. Each path level
                                 // is created from the top down, for example "a", then "a/b", then
                                 // "a/b/c", and the upload is tried once more. Failures while
-                                // creating folders are ignored, and any other command error falls
-                                // through as a success.
+                                // creating folders are ignored, and any other command error goes on
+                                // to the FTPException handler below.
                                 if (ctx.ErrorCode == 550)
                                 {
 
@@ -374,6 +376,7 @@ namespace FTPManager.FTPHandler
                                     }
                                     oFTPClient.PutFile(s, sNormalizeRemotePath(DicFilesTobeUploaded[s]), TransferCallback, bRetryUpload);
                                 }
+                                else throw;
 
                             }
                         }
@@ -396,8 +399,7 @@ namespace FTPManager.FTPHandler
                         Program.ologger.LogToFile("FTPUpload --- DoWork IO Exeption Ex Message :::  " + oIOException.Message, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.General);
                         bNeedReconnection = true;
                         oFTPClient.Dispose();
-                        // Reaching here also leaves bRetryUpload unchanged, so choosing skip after
-                        // a retry passes the resume flag on to the next file.
+                        // bRetryUpload stays as it is; each file starts with it cleared.
                         int nResponse = this.ErrorOccuredEvent(1, oIOException.Message, s);
                         if (nResponse == 1)
                         {
