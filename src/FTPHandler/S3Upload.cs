@@ -295,8 +295,10 @@ namespace FTPManager.FTPHandler
                 oFileUploader.UploadFailed += new AmazonUploader.UploadFailedDelegate(oFileUploader_UploadFailed);
 
                 // Reset for each file; only Skip sets it, after reporting the file with -99, and
-                // success and general errors leave through break.
+                // success and general errors leave through break. A file starts with Start, not
+                // Resume, even after a retried file was skipped.
                 isExit = false;
+                bIsRemountRequired = false;
 
                 while (!isExit)
                 {
