@@ -128,11 +128,10 @@ namespace FTPManager
                     else
                     {
                         bShowSkipFileButton = false;
-                        // Code 1 opens the retry dialog without a skip button. 2 aborts with
-                        // result 3 and 3 retries. Any other answer falls through and starts the
-                        // action as if connected.
+                        // Code 1 opens the retry dialog without a skip button. 3 retries; 2, or
+                        // a dialog closed without an answer, aborts with result 3.
                         int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrroMessage, "Connection Error");
-                        if (rt == 2)
+                        if (rt != 3)
                         {
                             vGenerateOutputXMLFile(3, null);
                             bFormClosedbyCode = true;
@@ -217,7 +216,7 @@ namespace FTPManager
                     {
                         bShowSkipFileButton = false;
                         int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrroMessage, "Connection Error");
-                        if (rt == 2)
+                        if (rt != 3)
                         {
                             vGenerateOutputXMLFile(3, null);
                             bFormClosedbyCode = true;

@@ -227,6 +227,15 @@ namespace FTPManager.Tests
             }
         }
 
+        [Fact]
+        public void ClosingTheRetryDialogOfAFailedConnectionWritesConnectionFailure()
+        {
+            string folder = Here.NewFolder();
+            string settings = Here.FtpSettings(folder, "<passive>true</passive><dir></dir>" + Here.Item(Here.NewFile(folder, "a.bin", 10), "a.bin"), Here.FreePort());
+
+            Assert.Equal(3, Here.RunClosingTheRetryDialog(settings, Login("-tu")));
+        }
+
         #endregion
     }
 }

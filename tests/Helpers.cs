@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
 using Amazon;
@@ -135,6 +136,37 @@ namespace FTPManager.Tests
             }
         }
 
+        /// <summary>
+        /// Runs FTPManager.exe until the retry dialog is up, closes it as a window manager's close
+        /// button does, and waits for the program to end by itself.
+        /// </summary>
+        public static int RunClosingTheRetryDialog(string settings, params string[] switches)
+        {
+            using (Process process = Start(settings, switches))
+            {
+                try
+                {
+                    X11.Close(StringsResourceFile.StringsResourceFile.IDS_READFILE_INTRRUPTION1);
+                    Assert.True(process.WaitForExit(30000), "FTPManager did not end by itself");
+                }
+                finally
+                {
+                    if (!process.HasExited) process.Kill();
+                }
+            }
+            return Result(settings);
+        }
+
+        /// <summary>A port on this machine where nothing listens.</summary>
+        public static int FreePort()
+        {
+            TcpListener free = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
+        }
+
         public static T Field<T>(object instance, string name)
         {
             return (T)instance.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(instance);
@@ -237,10 +269,7 @@ namespace FTPManager.Tests
 
         public OwnServer(string program, string arguments)
         {
-            TcpListener free = new TcpListener(System.Net.IPAddress.Loopback, 0);
-            free.Start();
-            Port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            Port = Here.FreePort();
             this.program = program;
             this.arguments = arguments.Replace("{port}", Port.ToString());
             Start();
@@ -263,6 +292,48 @@ namespace FTPManager.Tests
         public void Dispose()
         {
             if (!process.HasExited) Stop();
+        }
+    }
+
+    /// <summary>Sends a window the WM_DELETE_WINDOW message that a window manager's close button sends.</summary>
+    static class X11
+    {
+        [StructLayout(LayoutKind.Sequential)]
+        struct XClientMessageEvent
+        {
+            public int type;
+            public IntPtr serial;
+            public bool send_event;
+            public IntPtr display;
+            public IntPtr window;
+            public IntPtr message_type;
+            public int format;
+            // The five longs of data, then the rest of the XEvent union.
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
+            public IntPtr[] data;
+        }
+
+        [DllImport("libX11.so.6")]
+        static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")]
+        static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")]
+        static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr eventMask, ref XClientMessageEvent message);
+        [DllImport("libX11.so.6")]
+        static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>Waits for the window with this title (xdotool finds it) and asks it to close.</summary>
+        public static void Close(string title)
+        {
+            Process search = Process.Start(new ProcessStartInfo("xdotool", "search --sync --name \"^" + title + "$\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            string window = search.StandardOutput.ReadLine();
+            search.WaitForExit();
+            IntPtr display = XOpenDisplay(null);
+            XClientMessageEvent message = new XClientMessageEvent { type = 33, display = display, window = new IntPtr(long.Parse(window)), format = 32, data = new IntPtr[17] };
+            message.message_type = XInternAtom(display, "WM_PROTOCOLS", false);
+            message.data[0] = XInternAtom(display, "WM_DELETE_WINDOW", false);
+            XSendEvent(display, message.window, false, IntPtr.Zero, ref message);
+            XCloseDisplay(display);
         }
     }
 }

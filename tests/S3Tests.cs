@@ -184,6 +184,23 @@ namespace FTPManager.Tests
             }
         }
 
+        [Fact]
+        public void ClosingTheRetryDialogOfAFailedConnectionWritesConnectionFailure()
+        {
+            string folder = Here.NewFolder();
+            string settings = Here.Settings(folder, "<BucketName>" + Bucket + "</BucketName>" + Here.Item(Here.NewFile(folder, "a.bin", 10), "a.bin"));
+            string endpoint = Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3");
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", "http://127.0.0.1:" + Here.FreePort());
+            try
+            {
+                Assert.Equal(3, Here.RunClosingTheRetryDialog(settings, Login("-s3")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", endpoint);
+            }
+        }
+
         #endregion
     }
 }
