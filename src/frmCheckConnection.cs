@@ -65,7 +65,10 @@ namespace FTPManager
             {
                 vGenerateOutputXMLFile(2, null);
                 bFormClosedbyCode = true;
-                Close();
+                this.Invoke((MethodInvoker)(() =>
+                {
+                    this.Close();
+                }));
                 return;
             }
 
@@ -134,7 +137,10 @@ namespace FTPManager
             {
                 vGenerateOutputXMLFile(2, null);
                 bFormClosedbyCode = true;
-                Close();
+                this.Invoke((MethodInvoker)(() =>
+                {
+                    this.Close();
+                }));
                 return;
             }
 
