@@ -118,6 +118,7 @@ namespace FTPManager
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = StringsResourceFile.StringsResourceFile.IDS_READFILE_INTRRUPTION1;
             this.Load += new System.EventHandler(this.FormatComplete_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.btnAutoRetry_Click);
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -153,7 +154,7 @@ namespace FTPManager
         {
             if (nAutoRetryInitialValue == 0)
             {
-                this.DialogResult = System.Windows.Forms.DialogResult.Retry;
+                this.Invoke((MethodInvoker)(() => this.DialogResult = System.Windows.Forms.DialogResult.Retry));
             }
             else
             {
