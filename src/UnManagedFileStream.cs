@@ -11,6 +11,7 @@ namespace FTPManager
     class UnManagedFileStream
     {
         private string sFilePath;
+        private FileStream oStream;
 
         public UnManagedFileStream(string sPath)
         {
@@ -25,12 +26,22 @@ namespace FTPManager
         {
             try
             {
-                return new ComFileStream(new FileStream(sFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+                oStream = new FileStream(sFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                return new ComFileStream(oStream);
             }
             catch (Exception)
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Closes the file that oCreateFileStream opened, if it opened one.
+        /// </summary>
+        public void vCloseFileStream()
+        {
+            if (oStream != null)
+                oStream.Close();
         }
 
         /// <summary>

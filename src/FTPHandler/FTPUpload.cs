@@ -244,6 +244,7 @@ namespace FTPManager.FTPHandler
                         Program.ologger.LogToFile("FTPUpload --- nParseSetings (as recived form GBM) Adding ... Source : " + sFileName + " FileSize : " + oFileStream.lGetFileSize(), GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
                         lTotalSizes = lTotalSizes + oFileStream.lGetFileSize();
                     }
+                    oFileStream.vCloseFileStream();
                 }
 
 
@@ -511,7 +512,9 @@ namespace FTPManager.FTPHandler
                 }
             }
 
-            oFTPClient.CloseDataConnection();
+            // After a skip of the last item the client is already disposed.
+            if (!bNeedReconnection)
+                oFTPClient.CloseDataConnection();
 
 
         }
@@ -641,8 +644,8 @@ namespace FTPManager.FTPHandler
 
         public string FormatTimeSpan(TimeSpan ts)
         {
-            // Hours wrap at 24 because Days is not shown.
-            return String.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds / 1.0);
+            // Whole hours include the days, so 26 hours show as 26:00:00.
+            return String.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds / 1.0);
         }
 
         private string sConvertSpeedForDisplay(double lSpeed)

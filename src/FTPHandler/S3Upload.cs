@@ -243,6 +243,7 @@ namespace FTPManager.FTPHandler
                     UnManagedFileStream oFileStream = new UnManagedFileStream(filename);
                     oFileStream.oCreateFileStream();
                     lTotalSizes += oFileStream.lGetFileSize();
+                    oFileStream.vCloseFileStream();
                 }
             }
             catch (Exception oException)
@@ -545,9 +546,8 @@ namespace FTPManager.FTPHandler
 
         public string FormatTimeSpan(TimeSpan ts)
         {
-            // Only hours, minutes and seconds are shown, so days are dropped; e.g. 26 hours shows
-            // as 02:00:00.
-            return string.Format("{0:00}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds / 1.0);
+            // Whole hours include the days; e.g. 26 hours shows as 26:00:00.
+            return string.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds / 1.0);
         }
 
         private string sConvertSpeedForDisplay(double lSpeed)
