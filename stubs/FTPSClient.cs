@@ -41,8 +41,9 @@ namespace FTPS.Client
         }
 
         /// <summary>
-        /// Uploads a local file, reporting UploadProgress from 0 up to the file's size and then
-        /// UploadFileComplete. With resume, the upload goes on from the remote file's length.
+        /// Uploads a local file, reporting UploadProgress from 0 up to the file's size and then,
+        /// once the server has confirmed it, UploadFileComplete. With resume, the upload goes on
+        /// from the remote file's length.
         /// </summary>
         public void PutFile(string localFilename, string remoteFilename, FileTransferCallback transferCallback, bool resume)
         {
@@ -66,6 +67,10 @@ namespace FTPS.Client
                             transferCallback(this, ETransferActions.UploadProgress, localFilename, remoteFilename, (ulong)sent, size, ref cancel);
                         }
                     }
+                    // The server's reply to the transfer: the file is stored once it says so.
+                    FtpReply reply = client.GetReply();
+                    if (!reply.Success)
+                        throw new FtpCommandException(reply);
                     if (!cancel)
                         transferCallback(this, ETransferActions.UploadFileComplete, localFilename, remoteFilename, (ulong)sent, size, ref cancel);
                 }
