@@ -322,12 +322,13 @@ namespace FTPManager.Tests
         [DllImport("libX11.so.6")]
         static extern int XCloseDisplay(IntPtr display);
 
-        /// <summary>Waits for the window with this title (xdotool finds it) and asks it to close.</summary>
+        /// <summary>Waits up to a minute for the window with this title (xdotool finds it) and asks it to close.</summary>
         public static void Close(string title)
         {
             Process search = Process.Start(new ProcessStartInfo("xdotool", "search --sync --name \"^" + title + "$\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            if (!search.WaitForExit(60000)) search.Kill();
             string window = search.StandardOutput.ReadLine();
-            search.WaitForExit();
+            Assert.True(window != null, "no window is titled " + title);
             IntPtr display = XOpenDisplay(null);
             XClientMessageEvent message = new XClientMessageEvent { type = 33, display = display, window = new IntPtr(long.Parse(window)), format = 32, data = new IntPtr[17] };
             message.message_type = XInternAtom(display, "WM_PROTOCOLS", false);
