@@ -25,7 +25,7 @@ namespace FTPManager
         /// <summary>
         /// Returns true when connected; otherwise sErrorMessage holds the text the dialog shows.
         /// </summary>
-        public abstract bool bConnect(string sUername, string sPassWprd, out string sErrorMessage, out bool bIsConnectionError);
+        public abstract bool bConnect(string sUserName, string sPassWord, out string sErrorMessage, out bool bIsConnectionError);
 
         #endregion Methods
 
@@ -44,7 +44,7 @@ namespace FTPManager
         public delegate void ReportTimeLeft(string TimeLeft);
         public abstract event ReportTimeLeft ReportTimeLeftEvent;
 
-        public delegate int ErrorOcurred(int nErrorCode, string sErrorMEssage, string sUploadedFileName);
+        public delegate int ErrorOcurred(int nErrorCode, string sErrorMessage, string sUploadedFileName);
         /// <summary>
         /// Virtual rather than abstract, so a subclass may leave this event unhandled.
         /// </summary>

@@ -24,7 +24,7 @@ namespace FTPManager
         /// to determine whether to open Upload window or 
         /// check connection window
         /// </summary>
-        private static bool bIsActionCkeckConnection = false;
+        private static bool bIsActionCheckConnection = false;
 
         /// <summary>
         /// Type handles various actions which can are done by this
@@ -100,13 +100,13 @@ namespace FTPManager
                         enumActionType = ActionType.FTPUpload;
                         break;
                     case "-check":
-                        bIsActionCkeckConnection = true;
+                        bIsActionCheckConnection = true;
                         enumActionType = ActionType.FTPCheckConnection;
                         break;
                     case "-s3":
                         // With no -check before it this selects S3 upload, so "-s3" alone runs the
                         // upload window.
-                        enumActionType = bIsActionCkeckConnection ? ActionType.S3CheckConnection : ActionType.S3Upload;
+                        enumActionType = bIsActionCheckConnection ? ActionType.S3CheckConnection : ActionType.S3Upload;
                         break;
                     case "-h":
                         // The value after -h is consumed and skipped; a missing or non-numeric

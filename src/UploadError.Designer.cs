@@ -15,7 +15,7 @@ namespace FTPManager
         private System.Windows.Forms.Button btnAbort;
         private System.Windows.Forms.Label lblEraseCompleted;
         private System.Windows.Forms.Button btnSkipFile;
-        private System.Windows.Forms.Label lblInteruuptedFile;
+        private System.Windows.Forms.Label lblInterruptedFile;
         private System.Windows.Forms.Label lblHint;
 
         protected override void Dispose(bool disposing)
@@ -35,7 +35,7 @@ namespace FTPManager
             this.btnAbort = new System.Windows.Forms.Button();
             this.lblEraseCompleted = new System.Windows.Forms.Label();
             this.btnSkipFile = new System.Windows.Forms.Button();
-            this.lblInteruuptedFile = new System.Windows.Forms.Label();
+            this.lblInterruptedFile = new System.Windows.Forms.Label();
             this.lblHint = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
@@ -79,14 +79,14 @@ namespace FTPManager
             this.btnSkipFile.Text = StringsResourceFile.StringsResourceFile.IDS_IGNORE;
             this.btnSkipFile.UseVisualStyleBackColor = true;
             // 
-            // lblInteruuptedFile
+            // lblInterruptedFile
             // 
-            this.lblInteruuptedFile.AutoSize = true;
-            this.lblInteruuptedFile.Location = new System.Drawing.Point(12, 26);
-            this.lblInteruuptedFile.Name = "lblInteruuptedFile";
-            this.lblInteruuptedFile.Size = new System.Drawing.Size(0, 13);
-            this.lblInteruuptedFile.TabIndex = 3;
-            this.lblInteruuptedFile.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblInterruptedFile.AutoSize = true;
+            this.lblInterruptedFile.Location = new System.Drawing.Point(12, 26);
+            this.lblInterruptedFile.Name = "lblInterruptedFile";
+            this.lblInterruptedFile.Size = new System.Drawing.Size(0, 13);
+            this.lblInterruptedFile.TabIndex = 3;
+            this.lblInterruptedFile.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // lblHint
             // 
@@ -106,7 +106,7 @@ namespace FTPManager
             this.ClientSize = new System.Drawing.Size(330, 136);
             this.ControlBox = false;
             this.Controls.Add(this.lblHint);
-            this.Controls.Add(this.lblInteruuptedFile);
+            this.Controls.Add(this.lblInterruptedFile);
             this.Controls.Add(this.btnSkipFile);
             this.Controls.Add(this.lblEraseCompleted);
             this.Controls.Add(this.btnAbort);
@@ -142,7 +142,7 @@ namespace FTPManager
 
         private void FormatComplete_Load(object sender, EventArgs e)
         {
-            this.lblInteruuptedFile.Text = System.IO.Path.GetFileName(this.sFileName);
+            this.lblInterruptedFile.Text = System.IO.Path.GetFileName(this.sFileName);
             
             this.btnAutoRetry.Text = StringsResourceFile.StringsResourceFile.IDS_AUTORETRY + "(" + nAutoRetryInitialValue + ")";
             oAutoRetryTimer.Interval = 1000;

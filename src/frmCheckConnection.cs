@@ -29,7 +29,7 @@ namespace FTPManager
         private string sMessagesLogFilePath = string.Empty;
         private ActionType enumActionType = ActionType.FTPCheckConnection;
 
-        private bool bIsActionCkeckConnection = false;
+        private bool bIsActionCheckConnection = false;
         private int nTotalNumberOfFiles = 0;
 
         public frmCheckConnection(string[] args)
@@ -41,14 +41,14 @@ namespace FTPManager
         #region Methods
 
         // S3 TestConnection
-        private void vHandleS3CheckConnectionp()
+        private void vHandleS3CheckConnection()
         {
             string sHostName;
             bool bProxyServerDetectionError;
-            bool bSucess = false;
+            bool bSuccess = false;
 
             oUploadS3 = new S3Upload();
-            string sConnectionErrroMessage = string.Empty;
+            string sConnectionErrorMessage = string.Empty;
             sHostName = string.Empty;
 
             // Runs on a worker thread, so every control change below goes through Invoke to reach
@@ -73,8 +73,8 @@ namespace FTPManager
             }
 
             bProxyServerDetectionError = false;
-            bSucess = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrroMessage, out bProxyServerDetectionError);
-            if (!bSucess)
+            bSuccess = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bProxyServerDetectionError);
+            if (!bSuccess)
             {
                 lblConnectionResult.Invoke(new MethodInvoker(delegate
 
@@ -82,7 +82,7 @@ namespace FTPManager
                     // MaximumSize is cleared first so the AutoSize form can grow to fit a long
                     // error message, then pinned again at the new size.
                     this.MaximumSize = new Size(0, 0);
-                    lblConnectionResult.Text = StringsResourceFile.StringsResourceFile.IDS_FTP_TEST_ERR_1 +" : \n" + sConnectionErrroMessage;
+                    lblConnectionResult.Text = StringsResourceFile.StringsResourceFile.IDS_FTP_TEST_ERR_1 +" : \n" + sConnectionErrorMessage;
                     lblConnectionResult.MaximumSize = Size;
                     // Centres OK horizontally and places it below the label, whose height is known
                     // only after the text is set.
@@ -118,10 +118,10 @@ namespace FTPManager
         {
             string sHostName;
             bool bProxyServerDetectionError;
-            bool bSucess = false;
+            bool bSuccess = false;
 
             oUploadFTP = new FTPUpload();
-            string sConnectionErrroMessage = string.Empty;
+            string sConnectionErrorMessage = string.Empty;
             sHostName = string.Empty;
 
             nTotalNumberOfFiles = oUploadFTP.nParseSetings(sSettingsFilePath, sUserName, sPWD, out sHostName);
@@ -145,8 +145,8 @@ namespace FTPManager
             }
 
             bProxyServerDetectionError = false;
-            bSucess = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrroMessage, out bProxyServerDetectionError);
-            if (!bSucess)
+            bSuccess = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bProxyServerDetectionError);
+            if (!bSuccess)
             {
                 lblConnectionResult.Invoke(new MethodInvoker(delegate
 
@@ -154,7 +154,7 @@ namespace FTPManager
                    // Same grow-then-pin layout as the S3 failure branch; keep both in step when
                    // changing the layout.
                    this.MaximumSize = new Size(0, 0);
-                    lblConnectionResult.Text = StringsResourceFile.StringsResourceFile.IDS_FTP_TEST_ERR+ ": \n" + sConnectionErrroMessage;
+                    lblConnectionResult.Text = StringsResourceFile.StringsResourceFile.IDS_FTP_TEST_ERR+ ": \n" + sConnectionErrorMessage;
                     lblConnectionResult.MaximumSize = Size;
                     btnOK.Location = new Point(this.ClientSize.Width / 2 - btnOK.Size.Width / 2, this.ClientSize.Height / 2 + lblConnectionResult.Height - btnOK.Size.Height / 2);
                     btnOK.Anchor = System.Windows.Forms.AnchorStyles.None;                    
@@ -269,14 +269,14 @@ namespace FTPManager
                             break;
 
                         case "-check":
-                            bIsActionCkeckConnection = true;
+                            bIsActionCheckConnection = true;
                             enumActionType = ActionType.FTPCheckConnection;
                             break;
 
                         // -s3 picks check or upload from whether -check came earlier, so "-check
                         // -s3" checks S3 while "-s3 -check" ends as an FTP check.
                         case "-s3":
-                            if (!bIsActionCkeckConnection)
+                            if (!bIsActionCheckConnection)
                             { enumActionType = ActionType.S3Upload; }
                             else
                                 enumActionType = ActionType.S3CheckConnection;
@@ -300,7 +300,7 @@ namespace FTPManager
             // Anything other than S3CheckConnection, including the upload actions, runs the FTP
             // check.
             if (enumActionType == ActionType.S3CheckConnection)
-                new Thread(() => { vHandleS3CheckConnectionp(); }).Start();
+                new Thread(() => { vHandleS3CheckConnection(); }).Start();
             else
                 new Thread(() => { vHandleFTPCheckConnection(); }).Start();
         }

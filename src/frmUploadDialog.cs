@@ -29,7 +29,7 @@ namespace FTPManager
 
         private Dictionary<string,int> dicFiles = new Dictionary<string,int>();
 
-        private bool bIsActionCkeckConnection = false;
+        private bool bIsActionCheckConnection = false;
 
         private bool bShowSkipFileButton = true;
         
@@ -82,7 +82,7 @@ namespace FTPManager
             oUploadS3.ActionProgressEvent += new OnlineBackupManagerBase.ActionProgress(oUploadFTP_ActionProgressEvent);
             oUploadS3.ErrorOccuredEvent += new OnlineBackupManagerBase.ErrorOcurred(oUploadFTP_ErrorOccuredEvent);
 
-            string sConnectionErrroMessage = string.Empty;
+            string sConnectionErrorMessage = string.Empty;
 
             string sSetupFileErrorMessage = string.Empty;
 
@@ -106,7 +106,7 @@ namespace FTPManager
                 bool bConnectionErrorCode = false;
                 // A false return with a false error flag is treated as final. It shows a message
                 // and writes result 3 without asking the user.
-                bool bRetryOperation = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrroMessage, out bConnectionErrorCode);
+                bool bRetryOperation = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bConnectionErrorCode);
                 if (!bRetryOperation)
                 {
                     // Only this branch reports the connection failure without offering retry.
@@ -115,7 +115,7 @@ namespace FTPManager
                         bShowSkipFileButton = true;
                         this.Invoke((MethodInvoker)(() =>
                         {
-                            System.Windows.Forms.MessageBox.Show(StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_FAIL_CONNECT_SERVER_1 + " \n" + sConnectionErrroMessage, StringsResourceFile.StringsResourceFile.IDD_DLG_FTP_RETRY_DIALOGEX_CAPTION_1);
+                            System.Windows.Forms.MessageBox.Show(StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_FAIL_CONNECT_SERVER_1 + " \n" + sConnectionErrorMessage, StringsResourceFile.StringsResourceFile.IDD_DLG_FTP_RETRY_DIALOGEX_CAPTION_1);
                         }));
                         vGenerateOutputXMLFile(3, null);
                         bFormClosedbyCode = true;
@@ -130,7 +130,7 @@ namespace FTPManager
                         bShowSkipFileButton = false;
                         // Code 1 opens the retry dialog without a skip button. 3 retries; 2, or
                         // a dialog closed without an answer, aborts with result 3.
-                        int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrroMessage, "Connection Error");
+                        int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
                         if (rt != 3)
                         {
                             vGenerateOutputXMLFile(3, null);
@@ -174,7 +174,7 @@ namespace FTPManager
             oUploadFTP.ActionProgressEvent += new OnlineBackupManagerBase.ActionProgress(oUploadFTP_ActionProgressEvent);
             oUploadFTP.ErrorOccuredEvent += new OnlineBackupManagerBase.ErrorOcurred(oUploadFTP_ErrorOccuredEvent);
 
-            string sConnectionErrroMessage = string.Empty;
+            string sConnectionErrorMessage = string.Empty;
 
             string sSetupFileErrorMessage = string.Empty;
 
@@ -194,7 +194,7 @@ namespace FTPManager
             while (true)
             {
                 bool bConnectionErrorCode = false;
-                bool bRetryOperation = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrroMessage, out bConnectionErrorCode);
+                bool bRetryOperation = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bConnectionErrorCode);
                 if (!bRetryOperation)
                 {
                     if (!bConnectionErrorCode)
@@ -202,7 +202,7 @@ namespace FTPManager
                         bShowSkipFileButton = true;
                         this.Invoke((MethodInvoker)(() =>
                         {
-                            System.Windows.Forms.MessageBox.Show(StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_FAIL_CONNECT_SERVER + " \n" + sConnectionErrroMessage, StringsResourceFile.StringsResourceFile.IDD_DLG_FTP_RETRY_DIALOGEX_CAPTION);
+                            System.Windows.Forms.MessageBox.Show(StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_FAIL_CONNECT_SERVER + " \n" + sConnectionErrorMessage, StringsResourceFile.StringsResourceFile.IDD_DLG_FTP_RETRY_DIALOGEX_CAPTION);
                         }));
                         vGenerateOutputXMLFile(3, null);
                         bFormClosedbyCode = true;
@@ -215,7 +215,7 @@ namespace FTPManager
                     else
                     {
                         bShowSkipFileButton = false;
-                        int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrroMessage, "Connection Error");
+                        int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
                         if (rt != 3)
                         {
                             vGenerateOutputXMLFile(3, null);
@@ -269,14 +269,14 @@ namespace FTPManager
                         enumActionType = ActionType.FTPUpload;
                         break;
                     case "-check":
-                        bIsActionCkeckConnection = true;
+                        bIsActionCheckConnection = true;
                         enumActionType = ActionType.FTPCheckConnection;
                         break;
                     case "-s3":
                         // The S3 action depends on argument order. "-check -s3" gives
                         // S3CheckConnection and "-s3 -check" gives FTPCheckConnection, because
                         // -check later overwrites the type.
-                        if (!bIsActionCkeckConnection)
+                        if (!bIsActionCheckConnection)
                         {
                             enumActionType = ActionType.S3Upload;
                             break;
@@ -299,18 +299,18 @@ namespace FTPManager
         /// code other than 1 shows a message, writes result 4 and ends the process, so it never
         /// returns.
         /// </summary>
-        private int oUploadFTP_ErrorOccuredEvent(int nErrorCode, string sErrorMEssage, string sUplopadedFileName)
+        private int oUploadFTP_ErrorOccuredEvent(int nErrorCode, string sErrorMessage, string sUploadedFileName)
         {
             
 
 
-            Program.ologger.LogToFile("FTPManager ---oUploadFTP_ErrorOccuredEvent ... Error Message " + sErrorMEssage, GenieLog.LogActionStatus.WARNING, GenieLog.LogActionType.FILE);
+            Program.ologger.LogToFile("FTPManager ---oUploadFTP_ErrorOccuredEvent ... Error Message " + sErrorMessage, GenieLog.LogActionStatus.WARNING, GenieLog.LogActionType.FILE);
 
             if (nErrorCode == 1)
             {
                 // The skip button follows bShowSkipFileButton, which the connect loop turns off
                 // for connection errors.
-                UploadError formUploadError = new UploadError(sUplopadedFileName,bShowSkipFileButton);
+                UploadError formUploadError = new UploadError(sUploadedFileName,bShowSkipFileButton);
                 // ShowDialog runs on the UI thread while the calling worker thread blocks in
                 // Invoke until the user answers. This keeps the transfer paused.
                 this.Invoke((MethodInvoker)(() =>
@@ -336,8 +336,8 @@ namespace FTPManager
                 {
                     // A user cancellation arrives as this exact text and is not reported as an
                     // error. The result is still 4.
-                    if (sErrorMEssage != "Aborted Operation (User Cancelation)")
-                        System.Windows.Forms.MessageBox.Show(StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_ERROR_WRITEFILE + " : \n" + sErrorMEssage, StringsResourceFile.StringsResourceFile.UploadDialog_ErrorWhileUploadingMsgBox_Caption);
+                    if (sErrorMessage != "Aborted Operation (User Cancelation)")
+                        System.Windows.Forms.MessageBox.Show(StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_ERROR_WRITEFILE + " : \n" + sErrorMessage, StringsResourceFile.StringsResourceFile.UploadDialog_ErrorWhileUploadingMsgBox_Caption);
                 }));
                 vGenerateOutputXMLFile(4, null);
                 Environment.Exit(0);
@@ -345,7 +345,7 @@ namespace FTPManager
             return 0;
         }
 
-        private void oUploadFTP_ActionProgressEvent(string localObjectName, string remoteObjectName, int nPercentage, int nTotalPecentage, string sElapse, string sTransferRate)
+        private void oUploadFTP_ActionProgressEvent(string localObjectName, string remoteObjectName, int nPercentage, int nTotalPercentage, string sElapse, string sTransferRate)
         {
             // Updates closer than 500 ms apart are dropped to limit cross-thread UI calls.
             // dtiLastModified starts at tick 0, so the first update always passes.
@@ -372,8 +372,8 @@ namespace FTPManager
             {
                 // Value must lie within the bar's range, which defaults to 0 to 100, or the
                 // assignment throws.
-                progressTotalUpload.Value = nTotalPecentage;
-                if (nTotalPecentage == 0) progressTotalUpload.Style = ProgressBarStyle.Marquee; else progressTotalUpload.Style = ProgressBarStyle.Continuous;
+                progressTotalUpload.Value = nTotalPercentage;
+                if (nTotalPercentage == 0) progressTotalUpload.Style = ProgressBarStyle.Marquee; else progressTotalUpload.Style = ProgressBarStyle.Continuous;
             }));
         }
 

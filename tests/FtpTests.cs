@@ -117,7 +117,7 @@ namespace FTPManager.Tests
             FTPUpload upload = new FTPUpload();
             new UploadRun(upload).Parse(Here.FtpSettings(folder, "<passive>true</passive><dir></dir><speedlimit>" + limit + "</speedlimit>"), "u", "p");
 
-            Assert.Equal(bytesPerSecond, Here.Field<int>(upload, "nThrootleSpeed"));
+            Assert.Equal(bytesPerSecond, Here.Field<int>(upload, "nThrottleSpeed"));
         }
 
         #endregion

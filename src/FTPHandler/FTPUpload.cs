@@ -30,16 +30,16 @@ namespace FTPManager.FTPHandler
 
         FTPSClient oFTPClient;
         public String sHostName;
-        bool bAortedByUser = false;
+        bool bAbortedByUser = false;
         int nPortNo;
         int nProtocolType;
         public string _sUserName = string.Empty;
-        public string _sPassWrod = string.Empty;
+        public string _sPassWord = string.Empty;
         string sInitialDir;
         bool bPassive;
         bool bPreConfig;
         int nConnectionTimeOut;
-        int nThrootleSpeed = 0;
+        int nThrottleSpeed = 0;
         long lTotalSizes = 0;
         long lTotalTransmitted = 0;
         int nTotalProgress = 0;
@@ -47,7 +47,7 @@ namespace FTPManager.FTPHandler
         /// Bytes of the current file already added to lTotalTransmitted; it is reset to 0 when a
         /// file finishes, so the next file's progress is counted from its own start.
         /// </summary>
-        ulong lLastTranferred = 0;
+        ulong lLastTransferred = 0;
 
         /// <summary>
         /// Keyed by local path, so the same local item listed twice makes Add throw and parsing
@@ -68,9 +68,9 @@ namespace FTPManager.FTPHandler
         /// false for any other exception, so a caller can tell network trouble apart from other
         /// faults.
         /// </summary>
-        public override bool bConnect(String sUserName, string sPaassWord, out String sErrorMessage, out bool bIsConnectionError)
+        public override bool bConnect(String sUserName, string sPassWord, out String sErrorMessage, out bool bIsConnectionError)
         {
-            NetworkCredential credentials = new NetworkCredential(sUserName, sPaassWord);
+            NetworkCredential credentials = new NetworkCredential(sUserName, sPassWord);
 
             // Protocol 1 is clear text, 2 explicit SSL and 3 implicit SSL; any other value leaves
             // the mode at None.
@@ -138,7 +138,7 @@ namespace FTPManager.FTPHandler
         public override int nParseSetings(String sSettingsXMLFilePath, String sUserName, String sPassWord, out String sHostName)
         {
             _sUserName = sUserName;
-            _sPassWrod = sPassWord;
+            _sPassWord = sPassWord;
             try
             {
                 XmlDocument oConfigDoc = new XmlDocument();
@@ -187,20 +187,20 @@ namespace FTPManager.FTPHandler
                 if (oListSpeedLimit.Count != 0)
                 {
                     string msspeedlimit = oListSpeedLimit.Item(0).InnerText;
-                    if (Int32.TryParse(msspeedlimit, out nThrootleSpeed))
+                    if (Int32.TryParse(msspeedlimit, out nThrottleSpeed))
                     {
                         // The speed limit is read as KB/s and stored as bytes per second. Any
                         // nonzero value below 10 KB/s is raised to 10240; for example 4 becomes
                         // 4096 and is then raised to 10240. A zero or an unreadable value turns
                         // throttling off.
-                        nThrootleSpeed = nThrootleSpeed * 1024;
-                        if (nThrootleSpeed < 1024 * 10 && nThrootleSpeed != 0)
-                            nThrootleSpeed = 1024 * 10;
+                        nThrottleSpeed = nThrottleSpeed * 1024;
+                        if (nThrottleSpeed < 1024 * 10 && nThrottleSpeed != 0)
+                            nThrottleSpeed = 1024 * 10;
                     }
                     else
-                        nThrootleSpeed = 0;
+                        nThrottleSpeed = 0;
                 }
-                Program.ologger.LogToFile("FTPUpload --- nParseSetings speedlimit ::: " + nThrootleSpeed, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
+                Program.ologger.LogToFile("FTPUpload --- nParseSetings speedlimit ::: " + nThrottleSpeed, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
 
                 XmlNodeList sFilesNodeList = oConfigDoc.GetElementsByTagName("item");
@@ -325,7 +325,7 @@ namespace FTPManager.FTPHandler
                             else if (nProtocolType == 3)
                                 enumProtocol = ESSLSupportMode.UseImplicitSSL;
 
-                            oFTPClient.Connect(sHostName, new NetworkCredential(_sUserName, _sPassWrod), enumProtocol, null, nPortNo);
+                            oFTPClient.Connect(sHostName, new NetworkCredential(_sUserName, _sPassWord), enumProtocol, null, nPortNo);
 
                             bNeedReconnection = false;
                         }
@@ -411,9 +411,9 @@ namespace FTPManager.FTPHandler
                         else if (nResponse == 2)
                         {
                             // The return skips CloseDataConnection, and RunWorkerCompleted later
-                            // reports the abort through bAortedByUser.
+                            // reports the abort through bAbortedByUser.
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                             return;
                         }
                         else if (nResponse == 3)
@@ -440,7 +440,7 @@ namespace FTPManager.FTPHandler
                         else if (nResponse == 2)
                         {
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                             return;
                         }
                         else if (nResponse == 3)
@@ -466,7 +466,7 @@ namespace FTPManager.FTPHandler
                         else if (nResponse == 2)
                         {
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                             return;
                         }
                         else if (nResponse == 3)
@@ -491,7 +491,7 @@ namespace FTPManager.FTPHandler
                         else if (nResponse == 2)
                         {
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                             return;
                         }
                         else if (nResponse == 3)
@@ -521,7 +521,7 @@ namespace FTPManager.FTPHandler
 
         private void backgroundBurnWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (bAortedByUser)
+            if (bAbortedByUser)
             {
                 Program.ologger.LogToFile("S3Upload--- DoWork backgroundBurnWorker_RunWorkerCompleted", GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.General);
                 this.ErrorOccuredEvent(2, "Aborted Operation (User Cancelation)", "");
@@ -558,7 +558,7 @@ namespace FTPManager.FTPHandler
 
                 case ETransferActions.DownloadFileComplete:
                 case ETransferActions.UploadFileComplete:
-                    lLastTranferred = 0;
+                    lLastTransferred = 0;
                     watch.Stop();
                     ActionCompleteEvent(localObjectName , fileTransmittedBytes, fileTransferSize, 0, "Success");
                     break;
@@ -583,8 +583,8 @@ namespace FTPManager.FTPHandler
                     // Only the increase since the last callback is added, so repeated cumulative
                     // reports are not counted twice. For example reports of 100 and then 250 add
                     // 100 and then 150.
-                    lTotalTransmitted = lTotalTransmitted + (long)(fileTransmittedBytes - lLastTranferred);
-                    lLastTranferred = fileTransmittedBytes;
+                    lTotalTransmitted = lTotalTransmitted + (long)(fileTransmittedBytes - lLastTransferred);
+                    lLastTransferred = fileTransmittedBytes;
                     nTotalProgress = (int)((double)lTotalTransmitted / (double)lTotalSizes * 100);
 
 
@@ -603,8 +603,8 @@ namespace FTPManager.FTPHandler
                         
                         // Throttling sleeps on the worker thread inside the callback, which slows
                         // the transfer down.
-                        if (nThrootleSpeed != 0)
-                            vThrootle((int)(dSpeed * 1024));
+                        if (nThrottleSpeed != 0)
+                            vThrottle((int)(dSpeed * 1024));
                       
                     }
                     UploadbackgroundWorker.ReportProgress(nTotalProgress, oProgressInfo);
@@ -620,12 +620,12 @@ namespace FTPManager.FTPHandler
         /// step is (difference / 1000) * ceil(ratio)^2. For example 30720 B/s against a 10240 limit
         /// gives 20 * 9 = 180 ms more.
         /// </summary>
-        private void vThrootle(int currentUploadSpeed)
+        private void vThrottle(int currentUploadSpeed)
         {
-            int nDif =  currentUploadSpeed - nThrootleSpeed;// Increemenet if POS
-            double dValue = currentUploadSpeed / (double)nThrootleSpeed;
-            if (nThrootleSpeed > currentUploadSpeed)
-                dValue = nThrootleSpeed / (double)currentUploadSpeed;
+            int nDif =  currentUploadSpeed - nThrottleSpeed;// Increemenet if POS
+            double dValue = currentUploadSpeed / (double)nThrottleSpeed;
+            if (nThrottleSpeed > currentUploadSpeed)
+                dValue = nThrottleSpeed / (double)currentUploadSpeed;
 
             
             _uploadSleepTime = _uploadSleepTime + (nDif / 1000) * (int)Math.Pow(Math.Ceiling(dValue), 2);

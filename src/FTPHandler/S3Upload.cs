@@ -26,13 +26,13 @@ namespace FTPManager.FTPHandler
         /// </summary>
         private static Stopwatch watch = new Stopwatch();
 
-        private bool bAortedByUser = false;
+        private bool bAbortedByUser = false;
         public string _sUserName = string.Empty;
-        public string _sPassWrod = string.Empty;
+        public string _sPassWord = string.Empty;
         /// <summary>
         /// Upload limit in bytes per second; 0 means no limit.
         /// </summary>
-        int nThrootleSpeed = 0;
+        int nThrottleSpeed = 0;
 
         #region Events
 
@@ -58,7 +58,7 @@ namespace FTPManager.FTPHandler
         /// Bytes already counted for the current file, so each progress callback adds only the new
         /// part to lTotalTransmitted.
         /// </summary>
-        Int64 lLastTranferred = 0;
+        Int64 lLastTransferred = 0;
 
         /// <summary>
         /// Keyed by local path, so a source listed twice makes Add throw and the whole parse
@@ -158,7 +158,7 @@ namespace FTPManager.FTPHandler
         public override int nParseSetings(string sSettingsXMLFilePath, string sUserName, string sPassWord,out string sHostName)
         {
             _sUserName = sUserName;
-            _sPassWrod = sPassWord;
+            _sPassWord = sPassWord;
 
             // Only an empty path returns 0; a null path goes on to Load, throws and returns -99.
             if (sSettingsXMLFilePath == string.Empty)
@@ -198,19 +198,19 @@ namespace FTPManager.FTPHandler
                 {
                     string sSpeedLimit = oSpeedLimiterNode.Item(0).InnerText;
                     // The setting is in KB/s; e.g. 50 becomes 51200 bytes/s.
-                    if (Int32.TryParse(sSpeedLimit, out nThrootleSpeed))
+                    if (Int32.TryParse(sSpeedLimit, out nThrottleSpeed))
                     {
-                        nThrootleSpeed = nThrootleSpeed * 1024;
+                        nThrottleSpeed = nThrottleSpeed * 1024;
 
                         // Any nonzero limit under 10 KB/s is raised to 10240; 0 keeps the limit
                         // off.
-                        if (nThrootleSpeed < 10240 && nThrootleSpeed != 0)
-                            nThrootleSpeed = 10240;
+                        if (nThrottleSpeed < 10240 && nThrottleSpeed != 0)
+                            nThrottleSpeed = 10240;
                     }
                     else
-                        nThrootleSpeed = 0;
+                        nThrottleSpeed = 0;
                 }
-                Program.ologger.LogToFile("FTPUpload --- nParseSetings speedlimit ::: " + nThrootleSpeed, LogActionStatus.Information, LogActionType.Insert);
+                Program.ologger.LogToFile("FTPUpload --- nParseSetings speedlimit ::: " + nThrottleSpeed, LogActionStatus.Information, LogActionType.Insert);
 
                 XmlNodeList oNodeList = oXmlDocument.GetElementsByTagName("item");
                 foreach (XmlNode oNode in oNodeList)
@@ -340,7 +340,7 @@ namespace FTPManager.FTPHandler
                         else if (usrOption == (int)ErrorOption.Abort_Upload)
                         {
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                                 // Returning ends the whole worker, and RunWorkerCompleted then
                                 // reports the abort.
                                 return;
@@ -371,7 +371,7 @@ namespace FTPManager.FTPHandler
                         else if (usrOption == (int)ErrorOption.Abort_Upload)
                         {
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                             return;
                         }
                         else if (usrOption == (int)ErrorOption.Retry)
@@ -398,7 +398,7 @@ namespace FTPManager.FTPHandler
                         else if (usrOption == (int)ErrorOption.Abort_Upload)
                         {
                             UploadbackgroundWorker.CancelAsync();
-                            bAortedByUser = true;
+                            bAbortedByUser = true;
                             return;
                         }
                         else if (usrOption == (int)ErrorOption.Retry)
@@ -434,7 +434,7 @@ namespace FTPManager.FTPHandler
         void oFileUploader_UploadCompleted(string sourceFile)
         {
             // Reset so the next file's first progress call is counted from zero.
-            lLastTranferred = 0;
+            lLastTransferred = 0;
             watch.Stop();
             ActionCompleteEvent(sourceFile, 0, new Nullable<UInt64>(0), 0, "Success");
         }
@@ -455,8 +455,8 @@ namespace FTPManager.FTPHandler
             oProgressInfo.sRemoteFileName = sourceFile;
             // Whole percent; e.g. 4096 of 16384 bytes gives 25.
             oProgressInfo.nFilePercentage = (int)(((double)transferred / (double)totalSize) * 100);
-            lTotalTransmitted += transferred - lLastTranferred;
-            lLastTranferred = transferred;
+            lTotalTransmitted += transferred - lLastTransferred;
+            lLastTransferred = transferred;
 
             // e.g. 3 MB sent of 12 MB total gives 25. lTotalSizes is 0 when all files are empty,
             // giving NaN.
@@ -478,8 +478,8 @@ namespace FTPManager.FTPHandler
 
                 oProgressInfo.sTransferRate = sConvertSpeedForDisplay((double)(_currentSpeed * (double)1024));
 
-                if (nThrootleSpeed != 0)
-                    vThrootle((int)(_currentSpeed * (double)1024));
+                if (nThrottleSpeed != 0)
+                    vThrottle((int)(_currentSpeed * (double)1024));
                 
             }
 
@@ -492,7 +492,7 @@ namespace FTPManager.FTPHandler
         void backgroundBurnWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Abort from the error dialog sets this flag before the worker returns.
-            if (bAortedByUser)
+            if (bAbortedByUser)
             {
                 Program.ologger.LogToFile("S3Upload--- DoWork backgroundBurnWorker_RunWorkerCompleted", LogActionStatus.Information, LogActionType.Error);
                 ErrorOccuredEvent(2, "Aborted Operation (User Cancelation)", "");
@@ -519,13 +519,13 @@ namespace FTPManager.FTPHandler
         /// Adjusts a running sleep per progress call: it grows while speed is over the limit and
         /// shrinks below it, clamped to 0..1000 ms.
         /// </summary>
-        private void vThrootle(int currentUploadSpeed)
+        private void vThrottle(int currentUploadSpeed)
         {
-            int sleepFactor = currentUploadSpeed - nThrootleSpeed;
-            double displacementFactor = (double)currentUploadSpeed / (double)nThrootleSpeed;
+            int sleepFactor = currentUploadSpeed - nThrottleSpeed;
+            double displacementFactor = (double)currentUploadSpeed / (double)nThrottleSpeed;
 
-            if (nThrootleSpeed > currentUploadSpeed)
-                displacementFactor = (double)nThrootleSpeed / (double)currentUploadSpeed;
+            if (nThrottleSpeed > currentUploadSpeed)
+                displacementFactor = (double)nThrottleSpeed / (double)currentUploadSpeed;
 
             // Integer division drops differences under 1000 bytes/s; e.g. speed 40960, limit
             // 20480: 20480/1000 = 20, factor 2 squared is 4, so the sleep grows by 80 ms.
