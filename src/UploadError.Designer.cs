@@ -13,7 +13,7 @@ namespace FTPManager
 
         private System.Windows.Forms.Button btnAutoRetry;
         private System.Windows.Forms.Button btnAbort;
-        private System.Windows.Forms.Label lblEraseCompleted;
+        private System.Windows.Forms.Label lblGenericError;
         private System.Windows.Forms.Button btnSkipFile;
         private System.Windows.Forms.Label lblInterruptedFile;
         private System.Windows.Forms.Label lblHint;
@@ -33,7 +33,7 @@ namespace FTPManager
         {
             this.btnAutoRetry = new System.Windows.Forms.Button();
             this.btnAbort = new System.Windows.Forms.Button();
-            this.lblEraseCompleted = new System.Windows.Forms.Label();
+            this.lblGenericError = new System.Windows.Forms.Label();
             this.btnSkipFile = new System.Windows.Forms.Button();
             this.lblInterruptedFile = new System.Windows.Forms.Label();
             this.lblHint = new System.Windows.Forms.Label();
@@ -60,14 +60,14 @@ namespace FTPManager
             this.btnAbort.Text = StringsResourceFile.StringsResourceFile.IDS_BTN_ABORT;
             this.btnAbort.UseVisualStyleBackColor = true;
             // 
-            // lblEraseCompleted
+            // lblGenericError
             // 
-            this.lblEraseCompleted.Location = new System.Drawing.Point(9, 9);
-            this.lblEraseCompleted.Name = "lblEraseCompleted";
-            this.lblEraseCompleted.Size = new System.Drawing.Size(182, 17);
-            this.lblEraseCompleted.TabIndex = 1;
-            this.lblEraseCompleted.Text = StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_GENERIC_ERROR + ":";
-            this.lblEraseCompleted.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblGenericError.Location = new System.Drawing.Point(9, 9);
+            this.lblGenericError.Name = "lblGenericError";
+            this.lblGenericError.Size = new System.Drawing.Size(182, 17);
+            this.lblGenericError.TabIndex = 1;
+            this.lblGenericError.Text = StringsResourceFile.StringsResourceFile.IDS_FTPTRANSFER_GENERIC_ERROR + ":";
+            this.lblGenericError.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // btnSkipFile
             // 
@@ -108,7 +108,7 @@ namespace FTPManager
             this.Controls.Add(this.lblHint);
             this.Controls.Add(this.lblInterruptedFile);
             this.Controls.Add(this.btnSkipFile);
-            this.Controls.Add(this.lblEraseCompleted);
+            this.Controls.Add(this.lblGenericError);
             this.Controls.Add(this.btnAbort);
             this.Controls.Add(this.btnAutoRetry);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -117,7 +117,7 @@ namespace FTPManager
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = StringsResourceFile.StringsResourceFile.IDS_READFILE_INTRRUPTION1;
-            this.Load += new System.EventHandler(this.FormatComplete_Load);
+            this.Load += new System.EventHandler(this.UploadError_Load);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.btnAutoRetry_Click);
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -140,7 +140,7 @@ namespace FTPManager
             this.btnSkipFile.Enabled = bShowSkipFileButton;
         }
 
-        private void FormatComplete_Load(object sender, EventArgs e)
+        private void UploadError_Load(object sender, EventArgs e)
         {
             this.lblInterruptedFile.Text = System.IO.Path.GetFileName(this.sFileName);
             

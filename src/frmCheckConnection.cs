@@ -44,7 +44,7 @@ namespace FTPManager
         private void vHandleS3CheckConnection()
         {
             string sHostName;
-            bool bProxyServerDetectionError;
+            bool bIsConnectionError;
             bool bSuccess = false;
 
             oUploadS3 = new S3Upload();
@@ -72,8 +72,8 @@ namespace FTPManager
                 return;
             }
 
-            bProxyServerDetectionError = false;
-            bSuccess = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bProxyServerDetectionError);
+            bIsConnectionError = false;
+            bSuccess = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bIsConnectionError);
             if (!bSuccess)
             {
                 lblConnectionResult.Invoke(new MethodInvoker(delegate
@@ -117,7 +117,7 @@ namespace FTPManager
         private void vHandleFTPCheckConnection()
         {
             string sHostName;
-            bool bProxyServerDetectionError;
+            bool bIsConnectionError;
             bool bSuccess = false;
 
             oUploadFTP = new FTPUpload();
@@ -144,8 +144,8 @@ namespace FTPManager
                 return;
             }
 
-            bProxyServerDetectionError = false;
-            bSuccess = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bProxyServerDetectionError);
+            bIsConnectionError = false;
+            bSuccess = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bIsConnectionError);
             if (!bSuccess)
             {
                 lblConnectionResult.Invoke(new MethodInvoker(delegate

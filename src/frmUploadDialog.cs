@@ -84,9 +84,9 @@ namespace FTPManager
 
             string sConnectionErrorMessage = string.Empty;
 
-            string sSetupFileErrorMessage = string.Empty;
+            string sHostName = string.Empty;
 
-            nTotalNumberOfFiles = oUploadS3.nParseSetings(sSettingsFilePath, sUserName, sPWD, out sSetupFileErrorMessage);
+            nTotalNumberOfFiles = oUploadS3.nParseSetings(sSettingsFilePath, sUserName, sPWD, out sHostName);
             // -99 means the settings file could not be used. Result 2 is written and the form
             // closes without connecting.
             if (nTotalNumberOfFiles == -99)
@@ -103,14 +103,14 @@ namespace FTPManager
 
             while (true)
             {
-                bool bConnectionErrorCode = false;
+                bool bIsConnectionError = false;
                 // A false return with a false error flag is treated as final. It shows a message
                 // and writes result 3 without asking the user.
-                bool bRetryOperation = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bConnectionErrorCode);
-                if (!bRetryOperation)
+                bool bConnected = oUploadS3.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bIsConnectionError);
+                if (!bConnected)
                 {
                     // Only this branch reports the connection failure without offering retry.
-                    if (!bConnectionErrorCode)
+                    if (!bIsConnectionError)
                     {
                         bShowSkipFileButton = true;
                         this.Invoke((MethodInvoker)(() =>
@@ -130,8 +130,8 @@ namespace FTPManager
                         bShowSkipFileButton = false;
                         // Code 1 opens the retry dialog without a skip button. 3 retries; 2, or
                         // a dialog closed without an answer, aborts with result 3.
-                        int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
-                        if (rt != 3)
+                        int nResponse = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
+                        if (nResponse != 3)
                         {
                             vGenerateOutputXMLFile(3, null);
                             bFormClosedbyCode = true;
@@ -141,7 +141,7 @@ namespace FTPManager
                             }));
                             return;
                         }
-                        else if (rt == 3)//retry
+                        else if (nResponse == 3)//retry
                         {
                             // The 2 second pause gives the server a moment before connecting
                             // again.
@@ -176,9 +176,9 @@ namespace FTPManager
 
             string sConnectionErrorMessage = string.Empty;
 
-            string sSetupFileErrorMessage = string.Empty;
+            string sHostName = string.Empty;
 
-            nTotalNumberOfFiles = oUploadFTP.nParseSetings(sSettingsFilePath, sUserName, sPWD, out sSetupFileErrorMessage);
+            nTotalNumberOfFiles = oUploadFTP.nParseSetings(sSettingsFilePath, sUserName, sPWD, out sHostName);
             if (nTotalNumberOfFiles == -99)
             {
                 vGenerateOutputXMLFile(2, null);
@@ -193,11 +193,11 @@ namespace FTPManager
 
             while (true)
             {
-                bool bConnectionErrorCode = false;
-                bool bRetryOperation = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bConnectionErrorCode);
-                if (!bRetryOperation)
+                bool bIsConnectionError = false;
+                bool bConnected = oUploadFTP.bConnect(sUserName, sPWD, out sConnectionErrorMessage, out bIsConnectionError);
+                if (!bConnected)
                 {
-                    if (!bConnectionErrorCode)
+                    if (!bIsConnectionError)
                     {
                         bShowSkipFileButton = true;
                         this.Invoke((MethodInvoker)(() =>
@@ -215,8 +215,8 @@ namespace FTPManager
                     else
                     {
                         bShowSkipFileButton = false;
-                        int rt = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
-                        if (rt != 3)
+                        int nResponse = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
+                        if (nResponse != 3)
                         {
                             vGenerateOutputXMLFile(3, null);
                             bFormClosedbyCode = true;
@@ -226,7 +226,7 @@ namespace FTPManager
                             }));
                             return;
                         }
-                        else if (rt == 3)//retry
+                        else if (nResponse == 3)//retry
                         {
                             Thread.Sleep(2000);
                             continue;

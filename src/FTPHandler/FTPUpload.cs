@@ -186,8 +186,8 @@ namespace FTPManager.FTPHandler
                 XmlNodeList oListSpeedLimit = oConfigDoc.GetElementsByTagName("speedlimit");
                 if (oListSpeedLimit.Count != 0)
                 {
-                    string msspeedlimit = oListSpeedLimit.Item(0).InnerText;
-                    if (Int32.TryParse(msspeedlimit, out nThrottleSpeed))
+                    string sSpeedLimit = oListSpeedLimit.Item(0).InnerText;
+                    if (Int32.TryParse(sSpeedLimit, out nThrottleSpeed))
                     {
                         // The speed limit is read as KB/s and stored as bytes per second. Any
                         // nonzero value below 10 KB/s is raised to 10240; for example 4 becomes
@@ -203,8 +203,8 @@ namespace FTPManager.FTPHandler
                 Program.ologger.LogToFile("FTPUpload --- nParseSetings speedlimit ::: " + nThrottleSpeed, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
 
-                XmlNodeList sFilesNodeList = oConfigDoc.GetElementsByTagName("item");
-                foreach (XmlNode oNode in sFilesNodeList)
+                XmlNodeList oFilesNodeList = oConfigDoc.GetElementsByTagName("item");
+                foreach (XmlNode oNode in oFilesNodeList)
                 {
                     // Each item must have the local path as its first child and the remote path as
                     // its second; the first child must carry a type attribute, and any value other
@@ -272,8 +272,8 @@ namespace FTPManager.FTPHandler
 
             UploadbackgroundWorker = new System.ComponentModel.BackgroundWorker();
             UploadbackgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.vDoWork);
-            UploadbackgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.backgroundBurnWorker_RunWorkerCompleted);
-            UploadbackgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.backgroundBurnWorker_ProgressChanged);
+            UploadbackgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.UploadbackgroundWorker_RunWorkerCompleted);
+            UploadbackgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.UploadbackgroundWorker_ProgressChanged);
             UploadbackgroundWorker.WorkerReportsProgress = true;
             UploadbackgroundWorker.WorkerSupportsCancellation = true;
 
@@ -351,14 +351,14 @@ namespace FTPManager.FTPHandler
                             {
                                 oFTPClient.PutFile(s, sNormalizeRemotePath(DicFilesTobeUploaded[s]), TransferCallback, bRetryUpload);
                             }
-                            catch (FTPCommandException ctx)
+                            catch (FTPCommandException oFTPCommandException)
                             {
                                 // Reply 550 is treated as a missing remote folder. Each path level
                                 // is created from the top down, for example "a", then "a/b", then
                                 // "a/b/c", and the upload is tried once more. Failures while
                                 // creating folders are ignored, and any other command error goes on
                                 // to the FTPException handler below.
-                                if (ctx.ErrorCode == 550)
+                                if (oFTPCommandException.ErrorCode == 550)
                                 {
 
                                     foreach (String sDirectory in oFileLocations)
@@ -519,11 +519,11 @@ namespace FTPManager.FTPHandler
 
         }
 
-        private void backgroundBurnWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void UploadbackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (bAbortedByUser)
             {
-                Program.ologger.LogToFile("S3Upload--- DoWork backgroundBurnWorker_RunWorkerCompleted", GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.General);
+                Program.ologger.LogToFile("S3Upload--- DoWork UploadbackgroundWorker_RunWorkerCompleted", GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.General);
                 this.ErrorOccuredEvent(2, "Aborted Operation (User Cancelation)", "");
    
             }
@@ -531,13 +531,13 @@ namespace FTPManager.FTPHandler
             // ends up here.
             if (e.Error != null)
             {
-                Program.ologger.LogToFile("FTPUpload --- DoWork backgroundBurnWorker_RunWorkerCompleted", GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.General);
+                Program.ologger.LogToFile("FTPUpload --- DoWork UploadbackgroundWorker_RunWorkerCompleted", GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.General);
                 this.ErrorOccuredEvent(2, "Aborted Operation (User Cancelation)", e.Error.Message);
             }
 
         }
 
-        private void backgroundBurnWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void UploadbackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             ProgressInfo oProgressInfo = (ProgressInfo)e.UserState;
 
@@ -648,26 +648,26 @@ namespace FTPManager.FTPHandler
             return String.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds / 1.0);
         }
 
-        private string sConvertSpeedForDisplay(double lSpeed)
+        private string sConvertSpeedForDisplay(double dSpeed)
         {
 
-            double gBiBytes = 1024.0;
-            double kBByte = 1024 * 1024.0;
-            double mBByte = 1024 * 1024.0 * 1024.0;
+            double KB = 1024.0;
+            double MB = 1024 * 1024.0;
+            double GB = 1024 * 1024.0 * 1024.0;
 
             // Bytes per second are shown in KB/s up to 1 MiB, in MB/s up to 1 GiB, and in GB/s
             // above that.
-            if (lSpeed <= gBiBytes || (lSpeed <= kBByte && (gBiBytes) < lSpeed))
+            if (dSpeed <= KB || (dSpeed <= MB && KB < dSpeed))
             {
-                return Convert.ToDouble(lSpeed / (double)gBiBytes).ToString("#0.00") + " KB/s";
+                return (dSpeed / KB).ToString("#0.00") + " KB/s";
             }
-            else if (lSpeed <= mBByte && kBByte < lSpeed)
+            else if (dSpeed <= GB && MB < dSpeed)
             {
-                return Convert.ToDouble(lSpeed / (double)kBByte).ToString("#0.00") + " MB/s";
+                return (dSpeed / MB).ToString("#0.00") + " MB/s";
             }
-            else if (lSpeed > mBByte)
+            else if (dSpeed > GB)
             {
-                return Convert.ToDouble((double)((double)lSpeed / (double)mBByte)).ToString("#0.00") + " GB/s";
+                return (dSpeed / GB).ToString("#0.00") + " GB/s";
             }
 
             return string.Empty;

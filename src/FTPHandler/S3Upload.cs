@@ -219,15 +219,15 @@ namespace FTPManager.FTPHandler
                     // type attribute on the first; otherwise the parse throws and returns -99.
                     string sName = oNode.ChildNodes[0].InnerText;
                     string sDestination = oNode.ChildNodes[1].InnerText;
-                    string Type = oNode.ChildNodes[0].Attributes["type"].Value;
+                    string sType = oNode.ChildNodes[0].Attributes["type"].Value;
 
                     try
                     {
                         DicFilesTobeUploaded.Add(sName, sInitialDir + @"/" + sNormalizeRemotePath(sDestination));
-                        DicFilesTobeUploadedTypes.Add(sName, Type == "file" ? BackupItemType.File : BackupItemType.Directory);
+                        DicFilesTobeUploadedTypes.Add(sName, sType == "file" ? BackupItemType.File : BackupItemType.Directory);
 
                         Program.ologger.LogToFile("S3Upload --- nParseSetings (as recived form GMM) Adding ... Source : " + sName +
-                            " Destination : " + sDestination + "  Type :::" + Type, LogActionStatus.Information, LogActionType.Insert);
+                            " Destination : " + sDestination + "  Type :::" + sType, LogActionStatus.Information, LogActionType.Insert);
                     }
                     catch (Exception)
                     {
@@ -271,8 +271,8 @@ namespace FTPManager.FTPHandler
             UploadbackgroundWorker.WorkerSupportsCancellation = true;
 
             UploadbackgroundWorker.DoWork += new DoWorkEventHandler(vDoWork);
-            UploadbackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundBurnWorker_RunWorkerCompleted);
-            UploadbackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(backgroundBurnWorker_ProgressChanged);
+            UploadbackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(UploadbackgroundWorker_RunWorkerCompleted);
+            UploadbackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(UploadbackgroundWorker_ProgressChanged);
             UploadbackgroundWorker.RunWorkerAsync();
 
         }
@@ -489,23 +489,23 @@ namespace FTPManager.FTPHandler
 
         private int _uploadSleepTime = 0;
 
-        void backgroundBurnWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void UploadbackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Abort from the error dialog sets this flag before the worker returns.
             if (bAbortedByUser)
             {
-                Program.ologger.LogToFile("S3Upload--- DoWork backgroundBurnWorker_RunWorkerCompleted", LogActionStatus.Information, LogActionType.Error);
+                Program.ologger.LogToFile("S3Upload--- DoWork UploadbackgroundWorker_RunWorkerCompleted", LogActionStatus.Information, LogActionType.Error);
                 ErrorOccuredEvent(2, "Aborted Operation (User Cancelation)", "");
             }
 
             if (e.Error != null)
             {
-                Program.ologger.LogToFile("S3Upload--- DoWork backgroundBurnWorker_RunWorkerCompleted", LogActionStatus.Information, LogActionType.Error);
+                Program.ologger.LogToFile("S3Upload--- DoWork UploadbackgroundWorker_RunWorkerCompleted", LogActionStatus.Information, LogActionType.Error);
                 ErrorOccuredEvent(2, "Aborted Operation (User Cancelation)", "");
             }
         }
 
-        void backgroundBurnWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        void UploadbackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             ProgressInfo oProgressInfo = (ProgressInfo)e.UserState;
 
@@ -550,7 +550,7 @@ namespace FTPManager.FTPHandler
             return string.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds / 1.0);
         }
 
-        private string sConvertSpeedForDisplay(double lSpeed)
+        private string sConvertSpeedForDisplay(double dSpeed)
         {
             double KB = 1024;
             double MB = KB * KB;
@@ -558,17 +558,17 @@ namespace FTPManager.FTPHandler
 
             // Anything up to 1 MB/s is shown in KB/s, including values under 1 KB, e.g. 512 gives
             // "0.50 KB/s".
-            if (lSpeed <= KB || (lSpeed <= MB && KB < lSpeed))
+            if (dSpeed <= KB || (dSpeed <= MB && KB < dSpeed))
             {
-                return Convert.ToDouble(lSpeed / KB).ToString("#0.00") + " KB/s";
+                return Convert.ToDouble(dSpeed / KB).ToString("#0.00") + " KB/s";
             }
-            else if (lSpeed <= GB && MB < lSpeed)
+            else if (dSpeed <= GB && MB < dSpeed)
             {
-                return Convert.ToDouble(lSpeed / MB).ToString("#0.00") + " MB/s";
+                return Convert.ToDouble(dSpeed / MB).ToString("#0.00") + " MB/s";
             }
-            else if (lSpeed > GB)
+            else if (dSpeed > GB)
             {
-                return Convert.ToDouble(lSpeed / GB).ToString("#0.00") + " GB/s";
+                return Convert.ToDouble(dSpeed / GB).ToString("#0.00") + " GB/s";
             }
             else
                 return string.Empty;
