@@ -131,7 +131,7 @@ namespace FTPManager
                         // Code 1 opens the retry dialog without a skip button. 3 retries; 2, or
                         // a dialog closed without an answer, aborts with result 3.
                         int nResponse = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
-                        if (nResponse != 3)
+                        if (nResponse != (int)ErrorOption.Retry)
                         {
                             vGenerateOutputXMLFile(3, null);
                             bFormClosedbyCode = true;
@@ -141,7 +141,7 @@ namespace FTPManager
                             }));
                             return;
                         }
-                        else if (nResponse == 3)//retry
+                        else if (nResponse == (int)ErrorOption.Retry)
                         {
                             // The 2 second pause gives the server a moment before connecting
                             // again.
@@ -216,7 +216,7 @@ namespace FTPManager
                     {
                         bShowSkipFileButton = false;
                         int nResponse = oUploadFTP_ErrorOccuredEvent(1, sConnectionErrorMessage, "Connection Error");
-                        if (nResponse != 3)
+                        if (nResponse != (int)ErrorOption.Retry)
                         {
                             vGenerateOutputXMLFile(3, null);
                             bFormClosedbyCode = true;
@@ -226,7 +226,7 @@ namespace FTPManager
                             }));
                             return;
                         }
-                        else if (nResponse == 3)//retry
+                        else if (nResponse == (int)ErrorOption.Retry)
                         {
                             Thread.Sleep(2000);
                             continue;
@@ -319,15 +319,15 @@ namespace FTPManager
                 }));
                 if (formUploadError.DialogResult == DialogResult.Abort)
                 {
-                    return 2;
+                    return (int)ErrorOption.Abort_Upload;
                 }
                 else if (formUploadError.DialogResult == DialogResult.Ignore)
                 {
-                    return 1;
+                    return (int)ErrorOption.Skip_File;
                 }
                 else if (formUploadError.DialogResult == DialogResult.Retry)
                 {
-                    return 3;
+                    return (int)ErrorOption.Retry;
                 }
             }
             else

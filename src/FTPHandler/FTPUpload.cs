@@ -402,13 +402,13 @@ namespace FTPManager.FTPHandler
                         oFTPClient.Dispose();
                         // bRetryUpload stays as it is; each file starts with it cleared.
                         int nResponse = this.ErrorOccuredEvent(1, oIOException.Message, s);
-                        if (nResponse == 1)
+                        if (nResponse == (int)ErrorOption.Skip_File)
                         {
                             ActionCompleteEvent(s, 0, 0, -99, oIOException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
-                        else if (nResponse == 2)
+                        else if (nResponse == (int)ErrorOption.Abort_Upload)
                         {
                             // The return skips CloseDataConnection, and RunWorkerCompleted later
                             // reports the abort through bAbortedByUser.
@@ -416,7 +416,7 @@ namespace FTPManager.FTPHandler
                             bAbortedByUser = true;
                             return;
                         }
-                        else if (nResponse == 3)
+                        else if (nResponse == (int)ErrorOption.Retry)
                         {
                             bRetryUpload = true;
                             Thread.Sleep(2000);
@@ -431,19 +431,19 @@ namespace FTPManager.FTPHandler
                         bNeedReconnection = true;
                         oFTPClient.Dispose();
                         int nResponse = this.ErrorOccuredEvent(1, oWebException.Message, s);
-                        if (nResponse == 1)
+                        if (nResponse == (int)ErrorOption.Skip_File)
                         {
                             ActionCompleteEvent(s, 0, 0, -99, oWebException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
-                        else if (nResponse == 2)
+                        else if (nResponse == (int)ErrorOption.Abort_Upload)
                         {
                             UploadbackgroundWorker.CancelAsync();
                             bAbortedByUser = true;
                             return;
                         }
-                        else if (nResponse == 3)
+                        else if (nResponse == (int)ErrorOption.Retry)
                         {
                             bRetryUpload = true; //so that we dont need to come up with some strange swich statements
                             Thread.Sleep(2000);
@@ -457,19 +457,19 @@ namespace FTPManager.FTPHandler
                         bNeedReconnection = true;
                         oFTPClient.Dispose();
                         int nResponse = this.ErrorOccuredEvent(1, oSocketException.Message, s);
-                        if (nResponse == 1)
+                        if (nResponse == (int)ErrorOption.Skip_File)
                         {
                             ActionCompleteEvent(s, 0, 0, -99, oSocketException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
-                        else if (nResponse == 2)
+                        else if (nResponse == (int)ErrorOption.Abort_Upload)
                         {
                             UploadbackgroundWorker.CancelAsync();
                             bAbortedByUser = true;
                             return;
                         }
-                        else if (nResponse == 3)
+                        else if (nResponse == (int)ErrorOption.Retry)
                         {
                             bRetryUpload = true; //so that we dont need to come up with some strange swich statements
                             Thread.Sleep(2000);
@@ -482,19 +482,19 @@ namespace FTPManager.FTPHandler
                         bNeedReconnection = true;
                         oFTPClient.Dispose();
                         int nResponse = this.ErrorOccuredEvent(1, oFTPException.Message, s);
-                        if (nResponse == 1)
+                        if (nResponse == (int)ErrorOption.Skip_File)
                         {
                             ActionCompleteEvent(s, 0, 0, -99, oFTPException.Message);
                             bFileUploaded = true; //so that we dont need to come up with some strange swich statements
 
                         }
-                        else if (nResponse == 2)
+                        else if (nResponse == (int)ErrorOption.Abort_Upload)
                         {
                             UploadbackgroundWorker.CancelAsync();
                             bAbortedByUser = true;
                             return;
                         }
-                        else if (nResponse == 3)
+                        else if (nResponse == (int)ErrorOption.Retry)
                         {
                             bRetryUpload = true; //so that we dont need to come up with some strange swich statements
                             Thread.Sleep(2000);
