@@ -361,7 +361,7 @@ namespace FTPManager
                 if (sTransferRate != "0")
                 {
                     lblEstimatedTimeStatus.Text = sElapse;
-                    lblTransferRateStatus.Text = sTransferRate.ToString();
+                    lblTransferRateStatus.Text = sTransferRate;
                 }
                 // At 0% the exact position is not known, so the bar spins instead of showing an
                 // empty bar.
@@ -438,11 +438,9 @@ namespace FTPManager
                 ElmtOperationResult.InnerText = nResultCode.ToString();
                 Program.ologger.LogToFile("FTPUpload --- vGenerateOutputXMLFile Operation Result  ::: " + nResultCode.ToString(), GenieLog.LogActionStatus.WARNING, GenieLog.LogActionType.PROCESS);
 
-                XmlElement ElmtSkippedFiles = null;
-                ElmtSkippedFiles = XmlDoc.CreateElement("skipped");
+                XmlElement ElmtSkippedFiles = XmlDoc.CreateElement("skipped");
 
-                XmlElement ElmtCountSkippedFiles = null;
-                ElmtCountSkippedFiles = XmlDoc.CreateElement("count");
+                XmlElement ElmtCountSkippedFiles = XmlDoc.CreateElement("count");
                 // A null list counts as 0 skipped files.
                 ElmtCountSkippedFiles.InnerText = (DicSkippedFiles == null ? "0" : DicSkippedFiles.Count.ToString());
                 ElmtSkippedFiles.AppendChild(ElmtCountSkippedFiles);

@@ -144,12 +144,12 @@ namespace FTPManager.FTPHandler
                 XmlDocument oConfigDoc = new XmlDocument();
                 oConfigDoc.Load(sSettingsXMLFilePath);
 
-                this.sHostName = oConfigDoc.GetElementsByTagName("server").Item(0).InnerText.ToString();
+                this.sHostName = oConfigDoc.GetElementsByTagName("server").Item(0).InnerText;
 
                 XmlNode oNodeProtocolType = oConfigDoc.GetElementsByTagName("protocoltype").Item(0);
                 if (oNodeProtocolType != null)
                 {
-                    nProtocolType = Convert.ToInt32(oNodeProtocolType.InnerText.ToString());
+                    nProtocolType = Convert.ToInt32(oNodeProtocolType.InnerText);
                 }
                 else nProtocolType = 1;
 
@@ -159,14 +159,14 @@ namespace FTPManager.FTPHandler
                 Program.ologger.LogToFile("FTPUpload --- nParseSetings nPortNo ::: " + nPortNo, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
 
-                sInitialDir = oConfigDoc.GetElementsByTagName("dir").Item(0).InnerText.ToString();
+                sInitialDir = oConfigDoc.GetElementsByTagName("dir").Item(0).InnerText;
                 Program.ologger.LogToFile("FTPUpload --- nParseSetings sInitialDir ::: " + sInitialDir, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
 
-                bPassive = oConfigDoc.GetElementsByTagName("passive")[0].InnerText.ToLower() == "true" ? true : false;
+                bPassive = oConfigDoc.GetElementsByTagName("passive")[0].InnerText.ToLower() == "true";
                 Program.ologger.LogToFile("FTPUpload --- nParseSetings bPassive ::: " + bPassive, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
-                bPreConfig = oConfigDoc.GetElementsByTagName("preconfig")[0].InnerText.ToLower() == "true" ? true : false;
+                bPreConfig = oConfigDoc.GetElementsByTagName("preconfig")[0].InnerText.ToLower() == "true";
                 Program.ologger.LogToFile("FTPUpload --- nParseSetings bPreConfig ::: " + bPreConfig, GenieLog.LogActionStatus.TR_Information, GenieLog.LogActionType.NotSet);
 
                 String sTimeOut= oConfigDoc.GetElementsByTagName("connectiontimeout").Item(0).InnerText;
@@ -234,9 +234,8 @@ namespace FTPManager.FTPHandler
                 // Only sizes that can be opened here count toward the total. If lTotalSizes stays
                 // 0, the overall percentage divides by zero and comes out as a non-finite value
                 // cast to int.
-                foreach (String s in DicFilesTobeUploaded.Keys)
+                foreach (String sFileName in DicFilesTobeUploaded.Keys)
                 {
-                    string sFileName = s;
                     UnManagedFileStream oFileStream = new UnManagedFileStream(sFileName);
                     System.Runtime.InteropServices.ComTypes.IStream oIstream = oFileStream.oCreateFileStream();
                     if (oIstream != null)
@@ -577,7 +576,7 @@ namespace FTPManager.FTPHandler
                     oProgressInfo.sRemoteFileName = remoteObjectName;
                     // This assumes a known transfer size; a null fileTransferSize makes .Value
                     // throw.
-                    oProgressInfo.nFilePercentage = (int)((double)fileTransmittedBytes / (double)fileTransferSize.Value * 100);
+                    oProgressInfo.nFilePercentage = (int)((double)fileTransmittedBytes / fileTransferSize.Value * 100);
 
 
                     // Only the increase since the last callback is added, so repeated cumulative
@@ -585,7 +584,7 @@ namespace FTPManager.FTPHandler
                     // 100 and then 150.
                     lTotalTransmitted = lTotalTransmitted + (long)(fileTransmittedBytes - lLastTransferred);
                     lLastTransferred = fileTransmittedBytes;
-                    nTotalProgress = (int)((double)lTotalTransmitted / (double)lTotalSizes * 100);
+                    nTotalProgress = (int)((double)lTotalTransmitted / lTotalSizes * 100);
 
 
                     oProgressInfo.sProgressMessage = string.Format("Uploading ...{0}", oProgressInfo.nFilePercentage);
@@ -596,7 +595,7 @@ namespace FTPManager.FTPHandler
                     {
                         // The time left covers all items, measured at the current file's speed:
                         // remaining bytes / (KB/s * 1024).
-                        TimeSpan t = TimeSpan.FromSeconds((lTotalSizes - (double)lTotalTransmitted) / (dSpeed * 1024));
+                        TimeSpan t = TimeSpan.FromSeconds((lTotalSizes - lTotalTransmitted) / (dSpeed * 1024));
 
                         oProgressInfo.sElapsedTime = FormatTimeSpan(t);
                         oProgressInfo.sTransferRate = sConvertSpeedForDisplay(dSpeed * 1024);
@@ -645,7 +644,7 @@ namespace FTPManager.FTPHandler
         public string FormatTimeSpan(TimeSpan ts)
         {
             // Whole hours include the days, so 26 hours show as 26:00:00.
-            return String.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds / 1.0);
+            return String.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
         }
 
         private string sConvertSpeedForDisplay(double dSpeed)

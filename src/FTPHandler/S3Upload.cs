@@ -175,7 +175,7 @@ namespace FTPManager.FTPHandler
                 sBucketName = oXmlDocument.GetElementsByTagName("BucketName").Count == 0 ? "" : oXmlDocument.GetElementsByTagName("BucketName").Item(0).InnerText;
                 Program.ologger.LogToFile("S3Upload --- nParseSetings sBucketName ::: " + sBucketName, LogActionStatus.Information, LogActionType.Insert);
 
-                sInitialDir = (oXmlDocument.GetElementsByTagName("InitialDirectory").Count == 0 ? "" : oXmlDocument.GetElementsByTagName("InitialDirectory").Item(0).InnerText.ToString());
+                sInitialDir = (oXmlDocument.GetElementsByTagName("InitialDirectory").Count == 0 ? "" : oXmlDocument.GetElementsByTagName("InitialDirectory").Item(0).InnerText);
                 // Trailing slashes are dropped because each destination is joined with a single
                 // "/"; e.g. "a\b\" becomes "a/b".
                 sInitialDir = sNormalizeRemotePath(sInitialDir).TrimEnd('/');
@@ -183,13 +183,13 @@ namespace FTPManager.FTPHandler
 
                 // Only the text "1" turns the flag on; a missing tag or any other value leaves it
                 // off.
-                bUseSSL = (oXmlDocument.GetElementsByTagName("SSL").Count == 0 ? 0 : ((oXmlDocument.GetElementsByTagName("SSL")[0].InnerText.ToLower() == "1") ? 1 : 0)) == 1 ? true : false;
+                bUseSSL = oXmlDocument.GetElementsByTagName("SSL").Count != 0 && oXmlDocument.GetElementsByTagName("SSL")[0].InnerText.ToLower() == "1";
                 Program.ologger.LogToFile("S3Upload --- nParseSetings bUseSSL ::: " + bUseSSL, LogActionStatus.Information, LogActionType.Insert);
 
-                bRRD = (oXmlDocument.GetElementsByTagName("RRD").Count == 0 ? 0 : ((oXmlDocument.GetElementsByTagName("RRD")[0].InnerText.ToLower() == "1") ? 1 : 0)) == 1 ? true : false;
+                bRRD = oXmlDocument.GetElementsByTagName("RRD").Count != 0 && oXmlDocument.GetElementsByTagName("RRD")[0].InnerText.ToLower() == "1";
                 Program.ologger.LogToFile("S3Upload --- nParseSetings RRD ::: " + bRRD, LogActionStatus.Information, LogActionType.Insert);
 
-                bAES = (oXmlDocument.GetElementsByTagName("ServerAES").Count == 0 ? 0 : ((oXmlDocument.GetElementsByTagName("ServerAES")[0].InnerText.ToLower() == "1") ? 1 : 0)) == 1 ? true : false;
+                bAES = oXmlDocument.GetElementsByTagName("ServerAES").Count != 0 && oXmlDocument.GetElementsByTagName("ServerAES")[0].InnerText.ToLower() == "1";
                 Program.ologger.LogToFile("S3Upload --- nParseSetings ServerAES ::: " + bAES, LogActionStatus.Information, LogActionType.Insert);
 
 
@@ -454,32 +454,32 @@ namespace FTPManager.FTPHandler
             oProgressInfo.sLocalFileName = sourceFile;
             oProgressInfo.sRemoteFileName = sourceFile;
             // Whole percent; e.g. 4096 of 16384 bytes gives 25.
-            oProgressInfo.nFilePercentage = (int)(((double)transferred / (double)totalSize) * 100);
+            oProgressInfo.nFilePercentage = (int)(((double)transferred / totalSize) * 100);
             lTotalTransmitted += transferred - lLastTransferred;
             lLastTransferred = transferred;
 
             // e.g. 3 MB sent of 12 MB total gives 25. lTotalSizes is 0 when all files are empty,
             // giving NaN.
-            nTotalProgress = (int)(((double)lTotalTransmitted / (double)lTotalSizes) * 100);
+            nTotalProgress = (int)(((double)lTotalTransmitted / lTotalSizes) * 100);
             oProgressInfo.sProgressMessage =  string.Format(global::StringsResourceFile.StringsResourceFile.IDS_UPLOADING_FILE + "...{0}", oProgressInfo.nFilePercentage);
 
             double _currentSpeed = 0;
 
             if (watch.ElapsedMilliseconds > 0)
-                _currentSpeed = ((double)transferred / (double)1.024) / ((double)watch.ElapsedMilliseconds);
+                _currentSpeed = (transferred / 1.024) / watch.ElapsedMilliseconds;
 
             if (_currentSpeed != 0)
             {
                 // Time left is total remaining bytes over the current file's speed in bytes/s;
                 // e.g. 2048000 bytes at 1000 KB/s is 2 s.
-                TimeSpan ts = TimeSpan.FromSeconds(((double)lTotalSizes - (double)lTotalTransmitted) / (_currentSpeed * (double)1024));
+                TimeSpan ts = TimeSpan.FromSeconds((lTotalSizes - lTotalTransmitted) / (_currentSpeed * 1024));
 
                 oProgressInfo.sElapsedTime = FormatTimeSpan(ts);
 
-                oProgressInfo.sTransferRate = sConvertSpeedForDisplay((double)(_currentSpeed * (double)1024));
+                oProgressInfo.sTransferRate = sConvertSpeedForDisplay(_currentSpeed * 1024);
 
                 if (nThrottleSpeed != 0)
-                    vThrottle((int)(_currentSpeed * (double)1024));
+                    vThrottle((int)(_currentSpeed * 1024));
                 
             }
 
@@ -522,10 +522,10 @@ namespace FTPManager.FTPHandler
         private void vThrottle(int currentUploadSpeed)
         {
             int sleepFactor = currentUploadSpeed - nThrottleSpeed;
-            double displacementFactor = (double)currentUploadSpeed / (double)nThrottleSpeed;
+            double displacementFactor = (double)currentUploadSpeed / nThrottleSpeed;
 
             if (nThrottleSpeed > currentUploadSpeed)
-                displacementFactor = (double)nThrottleSpeed / (double)currentUploadSpeed;
+                displacementFactor = (double)nThrottleSpeed / currentUploadSpeed;
 
             // Integer division drops differences under 1000 bytes/s; e.g. speed 40960, limit
             // 20480: 20480/1000 = 20, factor 2 squared is 4, so the sleep grows by 80 ms.
@@ -547,7 +547,7 @@ namespace FTPManager.FTPHandler
         public string FormatTimeSpan(TimeSpan ts)
         {
             // Whole hours include the days; e.g. 26 hours shows as 26:00:00.
-            return string.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds / 1.0);
+            return string.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
         }
 
         private string sConvertSpeedForDisplay(double dSpeed)
@@ -560,15 +560,15 @@ namespace FTPManager.FTPHandler
             // "0.50 KB/s".
             if (dSpeed <= KB || (dSpeed <= MB && KB < dSpeed))
             {
-                return Convert.ToDouble(dSpeed / KB).ToString("#0.00") + " KB/s";
+                return (dSpeed / KB).ToString("#0.00") + " KB/s";
             }
             else if (dSpeed <= GB && MB < dSpeed)
             {
-                return Convert.ToDouble(dSpeed / MB).ToString("#0.00") + " MB/s";
+                return (dSpeed / MB).ToString("#0.00") + " MB/s";
             }
             else if (dSpeed > GB)
             {
-                return Convert.ToDouble(dSpeed / GB).ToString("#0.00") + " GB/s";
+                return (dSpeed / GB).ToString("#0.00") + " GB/s";
             }
             else
                 return string.Empty;
