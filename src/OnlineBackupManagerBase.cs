@@ -37,7 +37,7 @@ namespace FTPManager
 
 
 
-        public delegate void ActionProgress(string localObjectName, string remoteObjectName, int nFilePercentage, int nTotalPercentage, string sElapsedTime, string sTransferRate);
+        public delegate void ActionProgress(string localObjectName, string remoteObjectName, int nFilePercentage, int nTotalPercentage, string sTimeLeft, string sTransferRate);
         public abstract event ActionProgress ActionProgressEvent;
 
 

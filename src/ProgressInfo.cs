@@ -13,7 +13,7 @@ namespace FTPManager
         public String sLocalFileName;
         public String sRemoteFileName;
         public String sTransferRate = "0";
-        public String sElapsedTime = "0";
+        public String sTimeLeft = "0";
         public String sProgressMessage = "0";
         public ETransferActions enumTransferAction;
 

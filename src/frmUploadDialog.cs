@@ -345,7 +345,7 @@ namespace FTPManager
             return 0;
         }
 
-        private void oUploadFTP_ActionProgressEvent(string localObjectName, string remoteObjectName, int nPercentage, int nTotalPercentage, string sElapse, string sTransferRate)
+        private void oUploadFTP_ActionProgressEvent(string localObjectName, string remoteObjectName, int nPercentage, int nTotalPercentage, string sTimeLeft, string sTransferRate)
         {
             // Updates closer than 500 ms apart are dropped to limit cross-thread UI calls.
             // dtiLastModified starts at tick 0, so the first update always passes.
@@ -360,7 +360,7 @@ namespace FTPManager
                 // them.
                 if (sTransferRate != "0")
                 {
-                    lblEstimatedTimeStatus.Text = sElapse;
+                    lblEstimatedTimeStatus.Text = sTimeLeft;
                     lblTransferRateStatus.Text = sTransferRate;
                 }
                 // At 0% the exact position is not known, so the bar spins instead of showing an

@@ -540,7 +540,7 @@ namespace FTPManager.FTPHandler
         {
             ProgressInfo oProgressInfo = (ProgressInfo)e.UserState;
 
-            ActionProgressEvent(oProgressInfo.sLocalFileName, oProgressInfo.sRemoteFileName, oProgressInfo.nFilePercentage, e.ProgressPercentage, oProgressInfo.sElapsedTime, oProgressInfo.sTransferRate);
+            ActionProgressEvent(oProgressInfo.sLocalFileName, oProgressInfo.sRemoteFileName, oProgressInfo.nFilePercentage, e.ProgressPercentage, oProgressInfo.sTimeLeft, oProgressInfo.sTransferRate);
         }
 
 
@@ -597,7 +597,7 @@ namespace FTPManager.FTPHandler
                         // remaining bytes / (KB/s * 1024).
                         TimeSpan t = TimeSpan.FromSeconds((lTotalSizes - lTotalTransmitted) / (dSpeed * 1024));
 
-                        oProgressInfo.sElapsedTime = FormatTimeSpan(t);
+                        oProgressInfo.sTimeLeft = FormatTimeSpan(t);
                         oProgressInfo.sTransferRate = sConvertSpeedForDisplay(dSpeed * 1024);
                         
                         // Throttling sleeps on the worker thread inside the callback, which slows
@@ -621,7 +621,7 @@ namespace FTPManager.FTPHandler
         /// </summary>
         private void vThrottle(int currentUploadSpeed)
         {
-            int nDif =  currentUploadSpeed - nThrottleSpeed;// Increemenet if POS
+            int nDif =  currentUploadSpeed - nThrottleSpeed;// Increment if positive
             double dValue = currentUploadSpeed / (double)nThrottleSpeed;
             if (nThrottleSpeed > currentUploadSpeed)
                 dValue = nThrottleSpeed / (double)currentUploadSpeed;

@@ -474,7 +474,7 @@ namespace FTPManager.FTPHandler
                 // e.g. 2048000 bytes at 1000 KB/s is 2 s.
                 TimeSpan ts = TimeSpan.FromSeconds((lTotalSizes - lTotalTransmitted) / (_currentSpeed * 1024));
 
-                oProgressInfo.sElapsedTime = FormatTimeSpan(ts);
+                oProgressInfo.sTimeLeft = FormatTimeSpan(ts);
 
                 oProgressInfo.sTransferRate = sConvertSpeedForDisplay(_currentSpeed * 1024);
 
@@ -511,7 +511,7 @@ namespace FTPManager.FTPHandler
 
             ActionProgressEvent(oProgressInfo.sLocalFileName, oProgressInfo.sRemoteFileName,
                                     oProgressInfo.nFilePercentage, e.ProgressPercentage,
-                                    oProgressInfo.sElapsedTime,
+                                    oProgressInfo.sTimeLeft,
                                     oProgressInfo.sTransferRate);
         }
 
