@@ -141,7 +141,7 @@ namespace FTPManager
                             }));
                             return;
                         }
-                        else if (nResponse == (int)ErrorOption.Retry)
+                        else
                         {
                             // The 2 second pause gives the server a moment before connecting
                             // again.
@@ -226,7 +226,7 @@ namespace FTPManager
                             }));
                             return;
                         }
-                        else if (nResponse == (int)ErrorOption.Retry)
+                        else
                         {
                             Thread.Sleep(2000);
                             continue;
